@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class iPhoneXAdjustThis : MonoBehaviour {
+    public Vector3 position;
+    public Vector3 scale;
+
+    public RectTransform rectTransform;
+    public float rtWidth;
+    public float rtHeight;
+
+    /// <summary>
+    /// Adds the offsets once at start, only when Platform.isiPhoneX() is true; the size is set
+    /// outright, not added.
+    /// </summary>
+    void Start () {
+        if (Platform.isiPhoneX ()) {
+            transform.localPosition += position;
+            transform.localScale += scale;
+
+            if (rectTransform != null) {
+                rectTransform.sizeDelta = new Vector2 (rtWidth, rtHeight);
+            }
+        }
+    }
+}
