@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using AUDIO;
 using System;
-using OPTIONS;
 using TMPro;
 using CodeStage.AntiCheat.ObscuredTypes;
 

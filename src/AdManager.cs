@@ -1,13 +1,8 @@
 using UnityEngine;
 using com.heyzap.sdk.ads;
-using UI;
 using AUDIO;
 using CodeStage.AntiCheat.ObscuredTypes;
 using CodeStage;
-using UI.AFTERGAME;
-using UI.MENUS;
-using UI.BACKENDS;
-using OPTIONS;
 
 /// <summary>
 /// Persists across scene loads, decides when a video interstitial plays between games, and keeps

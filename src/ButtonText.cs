@@ -1,7 +1,4 @@
 using System;
-using Library.Scripts.Analytics;
-using Library.Scripts.Analytics.Model;
-using Library.Scripts.Analytics.Model.Facebook;
 using Library.Scripts.Utils;
 using TMPro;
 using UnityEngine;

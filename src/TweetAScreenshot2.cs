@@ -4,7 +4,7 @@ using System.IO;
 using SA.Common.Pattern;
 using SA.Common.Models;
 
-public class TweetAScreenshot2 : MonoBehaviour
+public class TweetAScreenshot : MonoBehaviour
 {
     public Renderer[] hideOnScreenshot;
     public GameObject[] hideOnScreenshotGO;

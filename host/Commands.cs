@@ -1,0 +1,416 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// A player's commands, one a line: look, tap NAME, drag NAME ONTO, back, wait SECONDS, pause, resume, quit.
+/// Each action is followed by half a second of frames so tweens settle. Execute returns what to print (may
+/// be empty); an unknown command or name is answered with one line and the game goes on.
+/// </summary>
+public class Commands
+{
+    /// <summary>Simulated seconds run after each action.</summary>
+    public float settleSeconds = 0.75f;
+
+    /// <summary>True once quit ran.</summary>
+    public bool quit;
+
+    readonly Scene scene;
+
+    public Commands(Scene s)
+    {
+        scene = s;
+    }
+
+    public string Execute(string line)
+    {
+        if (line == null) return string.Empty;
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return string.Empty;
+
+        string verb = line;
+        string rest = string.Empty;
+        int space = line.IndexOf(' ');
+        if (space > 0)
+        {
+            verb = line.Substring(0, space);
+            rest = line.Substring(space + 1).Trim();
+        }
+
+        switch (verb.ToLowerInvariant())
+        {
+            case "look":
+                return Look();
+            case "tap":
+                return Tap(rest);
+            case "drag":
+                return Drag(rest);
+            case "back":
+                Stubs.Loop.PressBack();
+                Settle();
+                return string.Empty;
+            case "wait":
+                {
+                    float seconds;
+                    if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+                        return "wait needs a number of seconds";
+                    Stubs.Loop.Run(seconds);
+                    return string.Empty;
+                }
+            case "pause":
+                Stubs.Loop.SetApplicationPause(true);
+                Settle();
+                return string.Empty;
+            case "resume":
+                Stubs.Loop.SetApplicationPause(false);
+                Settle();
+                return string.Empty;
+            case "quit":
+                Quit();
+                return string.Empty;
+        }
+        return "unknown command: " + verb + " (commands: look, tap NAME, drag NAME ONTO, back, wait SECONDS, pause, resume, quit)";
+    }
+
+    /// <summary>Quits the app (it saves); only once.</summary>
+    public void Quit()
+    {
+        if (quit) return;
+        quit = true;
+        Stubs.Loop.Quit();
+    }
+
+    void Settle()
+    {
+        Stubs.Loop.Run(settleSeconds);
+    }
+
+    // ------------------------------------------------------------------------------------------------
+    // tap and drag
+    // ------------------------------------------------------------------------------------------------
+
+    string Tap(string name)
+    {
+        if (name.Length == 0) return "tap what?";
+        GameObject target = Resolve(name, true);
+        if (target == null) return "nothing called \"" + name + "\" here";
+        if (!Stubs.Pointer.Tap(target)) return "\"" + name + "\" can't be tapped now";
+        Settle();
+        return string.Empty;
+    }
+
+    string Drag(string rest)
+    {
+        if (rest.Length == 0) return "drag what onto what?";
+
+        // "drag A onto B", or "drag A B" split where both halves name something.
+        GameObject what = null;
+        GameObject onto = null;
+        int at = rest.IndexOf(" onto ", StringComparison.OrdinalIgnoreCase);
+        if (at > 0)
+        {
+            what = Resolve(rest.Substring(0, at).Trim(), true);
+            onto = Resolve(rest.Substring(at + 6).Trim(), false);
+            if (what == null) return "nothing called \"" + rest.Substring(0, at).Trim() + "\" here";
+            if (onto == null) return "nothing called \"" + rest.Substring(at + 6).Trim() + "\" here";
+        }
+        else
+        {
+            for (int i = rest.IndexOf(' '); i > 0 && (what == null || onto == null); i = rest.IndexOf(' ', i + 1))
+            {
+                what = Resolve(rest.Substring(0, i).Trim(), true);
+                onto = what != null ? Resolve(rest.Substring(i + 1).Trim(), false) : null;
+            }
+            if (what == null || onto == null) return "can't tell what to drag onto what in \"" + rest + "\"";
+        }
+
+        if (!Stubs.Pointer.Drag(what, DropPoint(onto))) return "\"" + what.name + "\" can't be dragged now";
+        Settle();
+        return string.Empty;
+    }
+
+    /// <summary>Where a drop onto target lands: a pile's own place (a card stands for its pile).</summary>
+    Vector3 DropPoint(GameObject target)
+    {
+        CardInfo card = target.GetComponent<CardInfo>();
+        if (card != null && card.parentHand != null) return card.parentHand.transform.position;
+        return target.transform.position;
+    }
+
+    /// <summary>
+    /// The object a name means. A pile's name means its top card when a card is to be taken (tap, drag
+    /// source), the pile itself otherwise; a card's name means the first face-up card of that name, the
+    /// top-most first; anything else is found by name, shown text or path.
+    /// </summary>
+    GameObject Resolve(string name, bool takeCard)
+    {
+        HandManager pile = FindPile(name);
+        if (pile != null)
+        {
+            if (takeCard && pile.cards.Count > 0) return pile.cards[pile.cards.Count - 1].gameObject;
+            return pile.gameObject;
+        }
+
+        CardInfo card = FindCard(name);
+        if (card != null) return card.gameObject;
+
+        NumberedDeckCard deck = FindDeck(name);
+        if (deck != null) return deck.gameObject;
+
+        // Of several objects with the name, one a tap reaches now is meant.
+        List<GameObject> all = scene.FindAll(name);
+        foreach (GameObject go in all)
+        {
+            if (Tappable(go.transform)) return go;
+        }
+        return all.Count > 0 ? all[0] : null;
+    }
+
+    HandManager FindPile(string name)
+    {
+        foreach (HandManager pile in Piles())
+        {
+            if (string.Equals(pile.name, name, StringComparison.OrdinalIgnoreCase)) return pile;
+        }
+        return null;
+    }
+
+    CardInfo FindCard(string name)
+    {
+        CardInfo best = null;
+        int bestDepth = int.MaxValue;
+        CardInfo anyDown = null;
+        foreach (HandManager pile in Piles())
+        {
+            for (int i = pile.cards.Count - 1; i >= 0; i--)
+            {
+                CardInfo c = pile.cards[i];
+                if (c == null || !string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase)) continue;
+                int depth = pile.cards.Count - 1 - i;
+                if (c.faceUp && depth < bestDepth)
+                {
+                    best = c;
+                    bestDepth = depth;
+                }
+                if (!c.faceUp && anyDown == null) anyDown = c;
+            }
+        }
+        return best != null ? best : anyDown;
+    }
+
+    NumberedDeckCard FindDeck(string name)
+    {
+        if (scene.numberedDeals == null || name.IndexOf("deck", StringComparison.OrdinalIgnoreCase) < 0) return null;
+        string wanted = System.Text.RegularExpressions.Regex.Replace(name.Replace("/", " ").Replace("#", " ").Replace(" deals ", " "), " +", " ").Trim();
+        foreach (Transform t in Scene.Walk(scene.numberedDeals.transform))
+        {
+            NumberedDeckCard deck = t.GetComponent<NumberedDeckCard>();
+            if (deck == null) continue;
+            string state;
+            if (string.Equals(DeckLabel(deck, out state), wanted, StringComparison.OrdinalIgnoreCase) && Visible(t)) return deck;
+        }
+        return null;
+    }
+
+    /// <summary>"two suit deck 3" for the third deck card of the Two Suit view; state: locked, solved, in progress.</summary>
+    static string DeckLabel(NumberedDeckCard deck, out string state)
+    {
+        List<string> states = new List<string>();
+        string number = "?";
+        foreach (TMP_Text text in deck.GetComponentsInChildren<TMP_Text>())
+        {
+            string shown = Scene.Shown(text.text);
+            System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(shown, "#(\\d+)");
+            if (m.Success)
+            {
+                number = m.Groups[1].Value;
+                if (shown.Contains("[locked]")) states.Add("locked");
+            }
+            else if (shown.Length > 0)
+            {
+                states.Add(shown);
+            }
+        }
+        state = string.Join(", ", states);
+        DealsView view = deck.GetComponentInParent<DealsView>();
+        string viewName = view != null ? view.name : string.Empty;
+        if (viewName.EndsWith(" deals")) viewName = viewName.Substring(0, viewName.Length - 6);
+        return (viewName + " deck " + number).Trim();
+    }
+
+    List<HandManager> Piles()
+    {
+        List<HandManager> piles = new List<HandManager>();
+        if (scene.game == null || scene.game.allHands == null) return piles;
+        foreach (HandManager h in scene.game.allHands)
+        {
+            if (h != null && h.gameObject.activeInHierarchy) piles.Add(h);
+        }
+        return piles;
+    }
+
+    // ------------------------------------------------------------------------------------------------
+    // look
+    // ------------------------------------------------------------------------------------------------
+
+    string Look()
+    {
+        StringBuilder sb = new StringBuilder();
+        List<string> buttons = new List<string>();
+
+        Dictionary<string, List<string>> decks = new Dictionary<string, List<string>>();
+        byName = new Dictionary<string, List<Transform>>();
+        foreach (Transform t in Scene.Walk(scene.root.transform))
+        {
+            List<Transform> list;
+            if (!byName.TryGetValue(t.name, out list)) byName[t.name] = list = new List<Transform>();
+            list.Add(t);
+        }
+
+        // Texts, in hierarchy order.
+        foreach (Transform t in Scene.Walk(scene.root.transform))
+        {
+            if (!Visible(t)) continue;
+            if (t.GetComponentInParent<CardInfo>() != null) continue;
+            if (CoveredOnMenuCard(t)) continue;
+
+            // A numbered deal card is listed as "<mode> deck N" on its view's line.
+            NumberedDeckCard deck = t.GetComponentInParent<NumberedDeckCard>();
+            if (deck != null)
+            {
+                if (deck.transform == t)
+                {
+                    string state;
+                    string label = DeckLabel(deck, out state);
+                    DealsView view = deck.GetComponentInParent<DealsView>();
+                    string key = view != null ? Label(view.transform) : "decks";
+                    List<string> entries;
+                    if (!decks.TryGetValue(key, out entries)) decks[key] = entries = new List<string>();
+                    entries.Add(label.Substring(label.IndexOf("deck ")) + (state.Length > 0 ? " (" + state + ")" : string.Empty));
+                    if (Tappable(t)) buttons.Add(label);
+                }
+                continue;
+            }
+
+            TMP_Text text = t.GetComponent<TMP_Text>();
+            if (text != null && text.enabled && text.color.a > 0.01f)
+            {
+                string shown = Scene.Shown(text.text);
+                Transform owner = t;
+                // A UI button's label child speaks for the button.
+                if (t.parent != null && t.name == t.parent.name + " label" && Tappable(t.parent)) owner = t.parent;
+                string label = Label(owner);
+                // A button's own label that just repeats its name is listed with the buttons only.
+                bool repeatsName = string.Equals(shown, owner.name, StringComparison.OrdinalIgnoreCase) && Tappable(owner);
+                if (shown.Length > 0 && !repeatsName) sb.Append(label).Append(": ").Append(shown).Append('\n');
+            }
+
+            if (Tappable(t)) buttons.Add(Label(t));
+        }
+
+        foreach (KeyValuePair<string, List<string>> pair in decks)
+        {
+            sb.Append(pair.Key).Append(" decks: ").Append(string.Join(", ", pair.Value)).Append('\n');
+        }
+
+        // Piles, bottom card first; face-down cards hidden.
+        foreach (HandManager pile in Piles())
+        {
+            // An empty pile shows only while its outline does (a game is on).
+            if (pile.cards.Count == 0 && (pile.baseObject == null || !pile.baseObject.activeInHierarchy)) continue;
+            List<string> cards = new List<string>();
+            foreach (CardInfo c in pile.cards)
+            {
+                if (c == null) continue;
+                cards.Add(c.faceUp ? c.name : "##");
+            }
+            sb.Append("pile ").Append(pile.name).Append(": ").Append(cards.Count > 0 ? string.Join(", ", cards) : "(empty)").Append('\n');
+        }
+
+        sb.Append("buttons: ").Append(buttons.Count > 0 ? string.Join(", ", buttons) : "(none)");
+        return sb.ToString();
+    }
+
+    /// <summary>
+    /// The stat cards lie in a stack, each over the one before: of a card that is not the open one only its
+    /// title strip (title, free-play note, the strip that opens it) shows.
+    /// </summary>
+    static bool CoveredOnMenuCard(Transform t)
+    {
+        MenuCardObject card = t.GetComponentInParent<MenuCardObject>();
+        if (card == null || card.transform == t || card.playButton == null || !card.playButton.disabled) return false;
+        for (Transform p = t; p != null && p != card.transform; p = p.parent)
+        {
+            if (p.name == "title" || p.name == "free plays" || p.name == "open") return false;
+        }
+        return true;
+    }
+
+    Dictionary<string, List<Transform>> byName;
+
+    /// <summary>The object's name, with an ancestor's when the name alone is not unique among active objects.</summary>
+    string Label(Transform t)
+    {
+        List<Transform> same;
+        if (byName == null || !byName.TryGetValue(t.name, out same) || same.Count <= 1) return t.name;
+        for (Transform p = t.parent; p != null && p != scene.root.transform; p = p.parent)
+        {
+            int count = 0;
+            foreach (Transform o in same)
+            {
+                if (HasAncestorNamed(o, p.name)) count++;
+            }
+            if (count <= 1) return p.name + "/" + t.name;
+        }
+        return t.parent != null ? t.parent.name + "/" + t.name : t.name;
+    }
+
+    static bool HasAncestorNamed(Transform t, string name)
+    {
+        for (Transform p = t.parent; p != null; p = p.parent)
+        {
+            if (p.name == name) return true;
+        }
+        return false;
+    }
+
+    /// <summary>Whether a tap would reach a button on t: a TWButton that is on, or an interactable UI Button.</summary>
+    static bool Tappable(Transform t)
+    {
+        TWButton tw = t.GetComponent<TWButton>();
+        if (tw != null && tw.enabled && !tw.disabled)
+        {
+            BoxCollider box = t.GetComponent<BoxCollider>();
+            if (box == null || box.enabled) return Stubs.Pointer.CanReceive(t.gameObject);
+        }
+        UnityEngine.UI.Button b = t.GetComponent<UnityEngine.UI.Button>();
+        if (b != null && b.enabled && b.IsInteractable()) return Stubs.Pointer.CanReceive(t.gameObject);
+        return false;
+    }
+
+    /// <summary>
+    /// Whether t can be seen: not faded out by a CanvasGroup, not scaled to nothing, and on screen (its
+    /// position inside the camera's view, with a small margin).
+    /// </summary>
+    bool Visible(Transform t)
+    {
+        for (Transform p = t; p != null; p = p.parent)
+        {
+            CanvasGroup g = p.GetComponent<CanvasGroup>();
+            if (g != null && g.enabled && g.alpha <= 0.01f) return false;
+            Vector3 s = p.localScale;
+            if (Mathf.Abs(s.x) < 0.0001f || Mathf.Abs(s.y) < 0.0001f) return false;
+        }
+        Camera cam = scene.camera;
+        if (cam == null) return true;
+        Vector3 pos = t.position;
+        Vector3 c = cam.transform.position;
+        float halfH = cam.orthographicSize;
+        float halfW = halfH * Screen.width / Mathf.Max(1, Screen.height);
+        const float margin = 0.3f;
+        return Mathf.Abs(pos.x - c.x) <= halfW + margin && Mathf.Abs(pos.y - c.y) <= halfH + margin;
+    }
+}

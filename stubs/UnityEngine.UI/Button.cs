@@ -1,0 +1,73 @@
+// Stand-in for Unity's UnityEngine.UI.Selectable and Button (UI package, not rebuilt): a click (OnPointerClick,
+// delivered by Stubs.Pointer) invokes onClick when the button is active, enabled and interactable (its own flag
+// and every CanvasGroup above it).
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    // Takes the press, release, enter and exit like the engine's (there it only changes how it looks), so a press
+    // on a button is not taken by a handler above it and the click still reaches the button.
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    {
+        [SerializeField]
+        private bool m_Interactable = true;
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set { m_Interactable = value; }
+        }
+
+        public virtual bool IsInteractable()
+        {
+            return m_Interactable && CanvasGroup.Allows(transform, true);
+        }
+
+        protected bool isPointerInside { get; set; }
+        protected bool isPointerDown { get; set; }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = true;
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false;
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData)
+        {
+            isPointerInside = true;
+        }
+
+        public virtual void OnPointerExit(PointerEventData eventData)
+        {
+            isPointerInside = false;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField]
+        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+    }
+}

@@ -1,0 +1,64 @@
+// Stand-in for Unity's UnityEngine.Time, Input and KeyCode (engine, not rebuilt): time is the simulated clock that
+// Stubs.Loop advances one frame at a time; the only key is the back key (Escape), pressed through Stubs.Loop.PressBack().
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static double s_Time;
+        internal static double s_Unscaled;
+        internal static float s_Delta;
+        internal static float s_UnscaledDelta;
+        internal static int s_Frame;
+        private static float s_TimeScale = 1f;
+
+        public static float time { get { return (float)s_Time; } }
+        public static float deltaTime { get { return s_Delta; } }
+        public static float unscaledTime { get { return (float)s_Unscaled; } }
+        public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
+        public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
+        public static float timeSinceLevelLoad { get { return (float)s_Time; } }
+        public static float smoothDeltaTime { get { return s_Delta; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static int frameCount { get { return s_Frame; } }
+
+        public static float timeScale
+        {
+            get { return s_TimeScale; }
+            set { s_TimeScale = value < 0f ? 0f : value; }
+        }
+
+        internal static void ResetClock()
+        {
+            s_Time = 0; s_Unscaled = 0; s_Delta = 0f; s_UnscaledDelta = 0f; s_Frame = 0; s_TimeScale = 1f;
+        }
+    }
+
+    public static class Input
+    {
+        public static bool GetKeyDown(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key); }
+
+        public static bool GetKeyUp(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key); }
+
+        public static bool GetKey(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key); }
+
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+
+        public static int touchCount { get { return 0; } }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        Menu = 319,
+        Mouse0 = 323
+    }
+}
