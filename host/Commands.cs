@@ -92,8 +92,35 @@ public class Commands
     // tap and drag
     // ------------------------------------------------------------------------------------------------
 
+    /// <summary>The words of a command's rest: "quoted names" stay whole.</summary>
+    static List<string> Quoted(string rest)
+    {
+        List<string> parts = new List<string>();
+        int i = 0;
+        while (i < rest.Length)
+        {
+            if (rest[i] == ' ') { i++; continue; }
+            if (rest[i] == '"')
+            {
+                int end = rest.IndexOf('"', i + 1);
+                if (end < 0) end = rest.Length;
+                parts.Add(rest.Substring(i + 1, end - i - 1).Trim());
+                i = end + 1;
+            }
+            else
+            {
+                int end = rest.IndexOf(' ', i);
+                if (end < 0) end = rest.Length;
+                parts.Add(rest.Substring(i, end - i));
+                i = end;
+            }
+        }
+        return parts;
+    }
+
     string Tap(string name)
     {
+        if (name.StartsWith("\"") && name.EndsWith("\"") && name.Length >= 2) name = name.Substring(1, name.Length - 2).Trim();
         if (name.Length == 0) return "tap what?";
         GameObject target = Resolve(name, true);
         if (target == null) return "nothing called \"" + name + "\" here";
@@ -110,7 +137,17 @@ public class Commands
         GameObject what = null;
         GameObject onto = null;
         int at = rest.IndexOf(" onto ", StringComparison.OrdinalIgnoreCase);
-        if (at > 0)
+        if (rest.StartsWith("\""))
+        {
+            List<string> parts = Quoted(rest);
+            parts.RemoveAll(p => string.Equals(p, "onto", StringComparison.OrdinalIgnoreCase));
+            if (parts.Count != 2) return "drag needs two names: drag \"NAME\" \"ONTO\"";
+            what = Resolve(parts[0], true);
+            onto = Resolve(parts[1], false);
+            if (what == null) return "nothing called \"" + parts[0] + "\" here";
+            if (onto == null) return "nothing called \"" + parts[1] + "\" here";
+        }
+        else if (at > 0)
         {
             what = Resolve(rest.Substring(0, at).Trim(), true);
             onto = Resolve(rest.Substring(at + 6).Trim(), false);
@@ -210,9 +247,18 @@ public class Commands
             NumberedDeckCard deck = t.GetComponent<NumberedDeckCard>();
             if (deck == null) continue;
             string state;
-            if (string.Equals(DeckLabel(deck, out state), wanted, StringComparison.OrdinalIgnoreCase) && Visible(t)) return deck;
+            if (string.Equals(DeckLabel(deck, out state), wanted, StringComparison.OrdinalIgnoreCase) && Visible(t) && InViewport(t)) return deck;
         }
         return null;
+    }
+
+    /// <summary>Whether a card in a scrolling list lies inside the list's viewport (what scrolled out is not seen).</summary>
+    static bool InViewport(Transform t)
+    {
+        UnityEngine.UI.ScrollRect scroll = t.GetComponentInParent<UnityEngine.UI.ScrollRect>();
+        if (scroll == null || scroll.viewport == null) return true;
+        Vector3 local = scroll.viewport.InverseTransformPoint(t.position);
+        return scroll.viewport.rect.Contains(new Vector2(local.x, local.y));
     }
 
     /// <summary>"two suit deck 3" for the third deck card of the Two Suit view; state: locked, solved, in progress.</summary>
@@ -281,12 +327,11 @@ public class Commands
             NumberedDeckCard deck = t.GetComponentInParent<NumberedDeckCard>();
             if (deck != null)
             {
-                if (deck.transform == t)
+                if (deck.transform == t && InViewport(t))
                 {
                     string state;
                     string label = DeckLabel(deck, out state);
-                    DealsView view = deck.GetComponentInParent<DealsView>();
-                    string key = view != null ? Label(view.transform) : "decks";
+                    string key = label.Substring(0, label.IndexOf("deck ")).Trim();
                     List<string> entries;
                     if (!decks.TryGetValue(key, out entries)) decks[key] = entries = new List<string>();
                     entries.Add(label.Substring(label.IndexOf("deck ")) + (state.Length > 0 ? " (" + state + ")" : string.Empty));

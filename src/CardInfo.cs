@@ -802,6 +802,12 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         if (!m.dealCompelte || m.gameComplete || moveLock || sampling)
             return false;
 
+        // Outside the columns and the reinforcements the cards lie (almost) exactly on each
+        // other: only the top one can be touched.
+        if (parentHand != m.reinforcements && (m.tableau == null || !m.tableau.Contains(parentHand)) &&
+            parentHand.cards.Count > 0 && parentHand.cards[parentHand.cards.Count - 1] != this)
+            return false;
+
         return true;
     }
 

@@ -132,14 +132,17 @@ public class HandManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Each card's attachedCard is the card lying on it; the top card has none.
+    /// Each card's attachedCard is the card lying on it; the top card has none. The deal pile
+    /// hands out its cards one at a time from the first (cards[0]), so its cards carry no links.
     /// </summary>
     public void relinkCards()
     {
+        bool link = gameManager == null || gameManager.dealPile != this;
+
         for (int i = 0; i < cards.Count; i++)
         {
             cards[i].orderInHand = i;
-            cards[i].attachedCard = i + 1 < cards.Count ? cards[i + 1] : null;
+            cards[i].attachedCard = link && i + 1 < cards.Count ? cards[i + 1] : null;
         }
     }
 

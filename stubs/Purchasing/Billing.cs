@@ -1,5 +1,5 @@
 // Billing stand-in behind the UnityEngine.Purchasing stand-in (the platform's store, not rebuilt): prices come from
-// Purchasing/prices.txt ("productId=price" lines); every purchase answers unpaid; restore finds nothing unless a test
+// Purchasing/prices.txt ("productIdEnding=price" lines); every purchase answers unpaid; restore finds nothing unless a test
 // granted a product with GrantForTest. Answers always come on a later frame (Stubs.Loop.Later).
 using System;
 using System.Collections.Generic;
@@ -62,8 +62,10 @@ namespace Stubs
             bool anyAvailable = false;
             foreach (ProductDefinition d in builder.products)
             {
-                decimal price;
-                bool known = prices.TryGetValue(d.id, out price);
+                decimal price = 0;
+                bool known = false;
+                foreach (KeyValuePair<string, decimal> entry in prices)
+                    if (d.id.EndsWith("." + entry.Key)) { price = entry.Value; known = true; }
                 anyAvailable |= known;
                 string priceString = known ? "$" + price.ToString("0.00", CultureInfo.InvariantCulture) : "";
                 products.Add(new Product(d, new ProductMetadata(priceString, price), known));

@@ -30,11 +30,20 @@ namespace UnityEngine.UI
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = true;
+            SetAnimatorState("Pressed");
+        }
+
+        // The animation transition: an Animator on the button is told its state on press and release.
+        void SetAnimatorState(string state)
+        {
+            Animator animator = GetComponent<Animator>();
+            if (animator != null && IsInteractable()) animator.SetTrigger(state);
         }
 
         public virtual void OnPointerUp(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false;
+            SetAnimatorState("Normal");
         }
 
         public virtual void OnPointerEnter(PointerEventData eventData)

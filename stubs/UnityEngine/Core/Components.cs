@@ -7,11 +7,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public Color backgroundColor = Color.black;
 
         // The first enabled camera on an active object tagged "MainCamera".
         public static Camera main

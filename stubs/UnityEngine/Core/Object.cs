@@ -20,8 +20,6 @@ namespace UnityEngine
             set { m_Name = value ?? string.Empty; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() { return instanceId; }
 
         internal void ResetIdentity() { instanceId = nextInstanceId++; destroyed = false; }
@@ -163,20 +161,6 @@ namespace UnityEngine
             List<Object> all = Stubs.Loop.FindAll(type, false);
             return all.Count > 0 ? all[0] : null;
         }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 
     public class ScriptableObject : Object

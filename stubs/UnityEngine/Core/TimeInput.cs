@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
         public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
         public static float timeSinceLevelLoad { get { return (float)s_Time; } }
-        public static float smoothDeltaTime { get { return s_Delta; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get { return s_Frame; } }
 
         public static float timeScale
