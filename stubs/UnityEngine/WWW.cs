@@ -42,7 +42,8 @@ namespace UnityEngine
         /// <summary>Applies the URL_REWRITE setting: the first "from=to" pair whose from-prefix matches.</summary>
         public static string Rewrite(string url)
         {
-            string rules = Stubs.Settings.Get("URL_REWRITE", "");
+            // By default the settings server the game names is looked for on this machine (stubs/settings_server.py).
+            string rules = Stubs.Settings.Get("URL_REWRITE", "http://www.settings-host.example/=http://127.0.0.1:8765/");
             if (string.IsNullOrEmpty(rules)) return url;
             foreach (string rule in rules.Split(';'))
             {

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test runs the game as the program does: a fresh data folder, the scene from the host's builder, and the
+/// engine stand-in's frame loop; a player's commands go through the host's Commands.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataDir;
+    protected Scene scene;
+    protected Commands commands;
+
+    protected UpDownManager game { get { return scene.game; } }
+
+    protected GameTest()
+    {
+        dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataDir);
+        Stubs.Settings.Clear();
+        Stubs.Settings.Set("DATA_DIR", dataDir);
+        // The settings server is a file in the data folder (absent unless a test writes it).
+        Stubs.Settings.Set("URL_REWRITE", "http://www.settings-host.example/gamesettings/flipflop.txt=file://" + dataDir + "/server.txt");
+    }
+
+    /// <summary>Starts the app (a new scene over the same data folder) and lets it run.</summary>
+    protected void Launch(float seconds = 1f)
+    {
+        Stubs.Loop.Reset();
+        scene = SceneBuilder.Build();
+        commands = new Commands(scene);
+        Stubs.Loop.Run(seconds);
+    }
+
+    /// <summary>Starts the app as a player who has finished the first-launch tutorial.</summary>
+    protected void LaunchAfterTutorial(float seconds = 1f)
+    {
+        Stubs.Loop.Reset();
+        ObscuredPrefs.SetBool("doneTut_Main", true);
+        ObscuredPrefs.Save();
+        Launch(seconds);
+    }
+
+    /// <summary>Quits the app (it saves) and starts it again.</summary>
+    protected void Relaunch(float seconds = 1f)
+    {
+        commands.Quit();
+        Launch(seconds);
+    }
+
+    protected string Do(string line)
+    {
+        return commands.Execute(line);
+    }
+
+    public void Dispose()
+    {
+        Stubs.Loop.Reset();
+        Stubs.Settings.Clear();
+        try { Directory.Delete(dataDir, true); } catch (IOException) { }
+    }
+}
