@@ -69,7 +69,7 @@ public class AllDecksPurchasedText : MonoBehaviour
             // initialised.
             numberedDecksManager.unlockedDecks.TryGetNextAvailableDeckPurchase(out productId);
             // write text.
-            text.text = string.Format(format: "Unlock decks {0}-{1} for all modes", arg0: numberInDeck, arg1: numberInDeck + 200);
+            text.text = string.Format(format: "Unlock decks {0}-{1} for all modes", arg0: numberInDeck, arg1: numberInDeck + 199);
             if (StoreKitManager.Instance.IsInitialized())
             {
                 text.text +=string.Format(format: ": <color=#ffffff>{0}</color>", arg0: StoreKitManager.Instance.getProductPrice(productId));

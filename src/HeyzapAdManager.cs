@@ -65,10 +65,6 @@ public class HeyzapAdManager : MonoBehaviour {
 		levelsSinceLastAd = 0;
 		PlayerPrefs.SetInt( "secondsSinceLastAd", 0 );
 		game.paused = false;
-		
-		// Every finished video stamps the rewards card, whether or not the video played to the
-		// end.
-		rewardsCard.getStamp();
 	}
 	
 	void startedRewardedVideo()

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
+using Library.Scripts.Utils;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -30,6 +33,11 @@ public abstract class GameTest : IDisposable
     protected void Launch(float seconds = 1f)
     {
         Stubs.Loop.Reset();
+        // A new app process would start with the store connection and the pref listeners the game keeps in
+        // statics unset (listeners of a torn-down scene would call into its destroyed objects).
+        foreach (FieldInfo f in typeof(StoreKitManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static)) f.SetValue(null, null);
+        StoreKitManager.showingMenu = false;
+        ((IDictionary)typeof(EventPrefs).GetField("listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         scene = SceneBuilder.Build();
         commands = new Commands(scene);
         Stubs.Loop.Run(seconds);

@@ -170,12 +170,12 @@ namespace Stubs
             PlayerPrefs.Save();
         }
 
-        // Input.GetKeyDown/GetKeyUp(KeyCode.Escape) are true during the next frame only.
+        // Input.GetKeyDown(KeyCode.Escape) is true during the next frame only, GetKeyUp during the frame after.
         public static void PressBack() { pendingBack = true; }
 
-        internal static bool KeyPressedThisFrame(KeyCode key)
+        internal static bool KeyPressedThisFrame(KeyCode key, int framesLater = 0)
         {
-            return key == KeyCode.Escape && backFrame > 0 && backFrame == Time.s_Frame;
+            return key == KeyCode.Escape && backFrame > 0 && backFrame + framesLater == Time.s_Frame;
         }
 
         // Forgets every object (no messages), coroutine, invoke and Later action; the clock goes back to 0.

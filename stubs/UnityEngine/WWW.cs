@@ -35,7 +35,8 @@ namespace UnityEngine
             }
             else
             {
-                ReadFile(target);
+                // As in the engine, a file is never read by the time the constructor returns: done on a later frame.
+                Stubs.Loop.Later(0f, () => ReadFile(target));
             }
         }
 

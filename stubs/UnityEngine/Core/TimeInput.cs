@@ -35,7 +35,8 @@ namespace UnityEngine
     {
         public static bool GetKeyDown(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key); }
 
-        public static bool GetKeyUp(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key); }
+        // The key is released one frame after it went down, as on a device.
+        public static bool GetKeyUp(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key, 1); }
 
         public static bool GetKey(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key); }
 
