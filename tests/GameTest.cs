@@ -64,6 +64,16 @@ public abstract class GameTest : IDisposable
         return commands.Execute(line);
     }
 
+    /// <summary>What the program prints while action runs: to the player (standard output) or to its log.</summary>
+    protected static string Captured(bool log, Action action)
+    {
+        TextWriter old = log ? Console.Error : Console.Out;
+        StringWriter w = new StringWriter();
+        if (log) Console.SetError(w); else Console.SetOut(w);
+        try { action(); } finally { if (log) Console.SetError(old); else Console.SetOut(old); }
+        return w.ToString();
+    }
+
     public void Dispose()
     {
         Stubs.Loop.Reset();

@@ -1,3 +1,4 @@
+using CodeStage.AntiCheat.ObscuredTypes;
 using Xunit;
 
 public class LaunchTests : GameTest
@@ -6,13 +7,29 @@ public class LaunchTests : GameTest
     public void FirstLaunchPlaysTheTutorialAndTheNextOpensTheModeChoice()
     {
         Launch(2f);
-        Assert.Contains("tutorial expert", Do("look"));
+        string look = Do("look");
+        Assert.Contains("tutorial expert", look);
+        Assert.DoesNotContain("what's new", look);
+        // The consent answer started the analytics and news sessions.
+        Assert.True(Prime31.FlurryAnalytics.sessionStarted);
+        Assert.True(NoodleNewsClient.SessionStarted);
         Do("tap tutorial expert");
         Stubs.Loop.Run(3f);
         for (int i = 0; i < 6; i++) Do("tap tutorial next");
         Relaunch(2f);
-        string look = Do("look");
+        look = Do("look");
         Assert.DoesNotContain("tutorial expert", look);
         Assert.Contains("classic games", look);
+    }
+
+    [Fact]
+    public void UpdateNotesShowOncePerNewVersion()
+    {
+        LaunchAfterTutorial();
+        ObscuredPrefs.SetInt("update_latest", 5);
+        Relaunch();
+        Assert.Contains("what's new", Do("look"));
+        Relaunch();
+        Assert.DoesNotContain("what's new", Do("look"));
     }
 }

@@ -45,15 +45,6 @@ public class PlayTests : GameTest
 
     string Cards() { return string.Join(" ", game.allHands.Select(h => string.Join(",", h.cards.Select(c => c.name + c.faceUp)))); }
 
-    static string Err(Action a)
-    {
-        TextWriter old = Console.Error;
-        StringWriter w = new StringWriter();
-        Console.SetError(w);
-        try { a(); } finally { Console.SetError(old); }
-        return w.ToString();
-    }
-
     [Fact]
     public void MainMenuShowsStatCardsRemembersTheOpenCardAndShowsMoreGames()
     {
@@ -196,7 +187,7 @@ public class PlayTests : GameTest
         Assert.True(game.isLegalMove(five, Col(4), false));
         Assert.False(game.isLegalMove(five, Col(0), false));
         Assert.True(game.isLegalMove(five, Col(0), false, false, true));
-        Assert.Contains("sound: blocked", Err(() => Do("drag \"tableau 2\" \"tableau 1\"")));
+        Assert.Contains("sound: blocked", Captured(true, () => Do("drag \"tableau 2\" \"tableau 1\"")));
         Assert.True(Col(0).maxIndicator.gameObject.activeSelf);
         Assert.Equal("21", Col(0).maxIndicator.text);
         Assert.Single(Col(1).cards);

@@ -46,15 +46,6 @@ public class ProgressTests : GameTest
         return Do("look");
     }
 
-    static string Printed(Action action)
-    {
-        TextWriter old = Console.Out;
-        StringWriter w = new StringWriter();
-        Console.SetOut(w);
-        try { action(); } finally { Console.SetOut(old); }
-        return w.ToString();
-    }
-
     static int Pref(string key) { return ObscuredPrefs.GetInt(key, 0); }
 
     [Fact]
@@ -63,7 +54,7 @@ public class ProgressTests : GameTest
         LaunchAfterTutorial();
         ObscuredPrefs.SetInt("totalPlays_2", 1);
         string look = null;
-        string printed = Printed(() => look = WinTwoSuit(0, 100));
+        string printed = Captured(false, () => look = WinTwoSuit(0, 100));
         foreach (string line in new[] { "You Won 2-Suit!", "Your first win!", "Old Fewest Moves: N/A", "Undo-less Wins: 1", "Total Plays: 1", "Total Wins: 1", "Win Rate: 100%" })
             Assert.Contains(line, look);
         Assert.DoesNotContain("(+", look);
@@ -74,7 +65,7 @@ public class ProgressTests : GameTest
         Assert.False(ObscuredPrefs.HasKey("saveFile_2"));
         Assert.Equal(1, Pref("achievement_2S_1GAME"));
         Assert.Equal(1, Stubs.Leaderboards.Best(NoodleGPGSHandler.TWO_SUIT_TOTAL_WINS));
-        printed = Printed(() => Do("tap share moves"));
+        printed = Captured(false, () => Do("tap share moves"));
         Assert.Contains("[share] I cleared Two Suit! in 101 moves!", printed);
         Assert.True(File.Exists(Path.Combine(dataDir, "cache", "shared img.png")));
     }
@@ -90,7 +81,7 @@ public class ProgressTests : GameTest
         ObscuredPrefs.SetInt("totalWins_2", 1);
         UnityEngine.PlayerPrefs.SetInt("hasWonForReview", 1);
         string look = null;
-        string printed = Printed(() => look = WinTwoSuit(3, 100));
+        string printed = Captured(false, () => look = WinTwoSuit(3, 100));
         foreach (string line in new[] { "Best Time: 00:50", "Fewest Moves: 10", "Best Score: 9000", "Win Rate: 50% (+17%)" })
             Assert.Contains(line, look);
         Assert.Contains("[review prompt]", printed);
@@ -223,13 +214,13 @@ public class ProgressTests : GameTest
         LaunchAfterTutorial();
         Do("tap numbered deals");
         Assert.Matches("unlock decks: Unlock decks 2-20. for all modes: 0.99", Do("look"));
-        string printed = Printed(() => Do("tap unlock decks"));
+        string printed = Captured(false, () => Do("tap unlock decks"));
         Do("tap deals back");
         Do("tap classic games");
         Stubs.Loop.Run(3f);
         Do("tap unlock pitch");
         Assert.Contains("buy: unlock (2.99)", Do("look"));
-        printed += Printed(() => { Do("tap buy"); Do("tap restore purchases"); });
+        printed += Captured(false, () => { Do("tap buy"); Do("tap restore purchases"); });
         Assert.Contains("decksunlocked0: payment declined", printed);
         Assert.Contains("fullgameunlock: payment declined\n[dialog] Purchase Failed.: PaymentDeclined", printed);
         Assert.False(scene.purchases.isPurchased() || StoreKitManager.FullGameUnlocked);

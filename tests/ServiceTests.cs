@@ -9,16 +9,6 @@ public class ServiceTests : GameTest
 {
     static void Seed(string key, int value) { ObscuredPrefs.SetInt(key, value); ObscuredPrefs.Save(); }
 
-    // What the services print to a player while a runs (a: the steps).
-    static string Shown(Action a)
-    {
-        StringWriter w = new StringWriter();
-        TextWriter old = Console.Out;
-        Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(old); }
-        return w.ToString();
-    }
-
     string Server { get { return Path.Combine(dataDir, "server.txt"); } }
 
     // J13
@@ -90,7 +80,7 @@ public class ServiceTests : GameTest
         ads.initBanners(false, true);
         Stubs.Loop.Run(1f);
         Assert.True(ads.interstitialReady && ads.rewardedReady);
-        string shown = Shown(() => { ads.showBannerAd(); Stubs.Loop.Run(1f); });
+        string shown = Captured(false, () => { ads.showBannerAd(); Stubs.Loop.Run(1f); });
         Assert.Contains("[ad] banner BANNER at TOP", shown);
         ads.showInterstitial();
         ads.showInterstitial();
@@ -119,7 +109,7 @@ public class ServiceTests : GameTest
         Assert.Null(Stubs.Leaderboards.Best(NoodleGPGSHandler.TWO_SUIT_LEAST_MOVES));
         Do("tap classic games");
         Do("tap two suit/open");
-        string shown = Shown(() => Do("tap two suit/best time"));
+        string shown = Captured(false, () => Do("tap two suit/best time"));
         Assert.Contains("[leaderboard] " + NoodleGPGSHandler.TWO_SUIT_BEST_TIME + ": 83460", shown);
     }
 
@@ -142,7 +132,7 @@ public class ServiceTests : GameTest
         LaunchAfterTutorial(2f);
         NoodleGPGSHandler.ReportScore(7, "1exS_TotalWins");
         NoodleGPGSHandler.ReportScore(9, "6S_TotalWins");
-        string shown = Shown(() =>
+        string shown = Captured(false, () =>
         {
             NoodleGPGSHandler.showLeaderBoard("5S_LeastMoves");
             NoodleGPGSHandler.showLeaderBoard("TotalAchievements");
@@ -179,7 +169,7 @@ public class ServiceTests : GameTest
         });
         scene.achievements.checkAchievement("1S_1GAME", 1);
         scene.icloud.saveAchievements();
-        output = Shown(() => LaunchIn("b", () =>
+        output = Captured(false, () => LaunchIn("b", () =>
         {
             ObscuredPrefs.SetInt("bestScore_2", 400); ObscuredPrefs.SetInt("bestMoves_2", 100);
             ObscuredPrefs.SetFloat("bestTime_2", 350f); ObscuredPrefs.SetInt("totalPlays_2", 12);
