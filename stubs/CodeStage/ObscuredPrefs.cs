@@ -24,7 +24,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static string GetString(string key, string defaultValue) { return PlayerPrefs.GetString(key, defaultValue); }
 
         public static void SetBool(string key, bool value) { PlayerPrefs.SetInt(key, value ? 1 : 0); }
-        public static bool GetBool(string key) { return GetBool(key, false); }
         public static bool GetBool(string key, bool defaultValue) { return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0; }
 
         public static void SetByteArray(string key, byte[] value)

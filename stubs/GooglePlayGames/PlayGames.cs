@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi; not rebuilt): a sign-in
-// service. Activate makes it the engine's Social platform; Authenticate signs a local player in on a later frame
+// service. Activate makes it the engine's Social platform; its local user signs in on a later frame
 // (setting SIGNIN "refuse" makes it fail); ReportScore keeps the scores of each board for this run;
 // ShowLeaderboardUI shows the default board's best score, or every board when none is set.
 using System;
@@ -64,8 +64,6 @@ namespace GooglePlayGames
         }
 
         public ILocalUser localUser { get { return user; } }
-
-        public void Authenticate(Action<bool> callback) { account.Authenticate(callback); }
 
         public void SignOut() { account.SignOut(); }
 

@@ -9,7 +9,6 @@ public static class IronSourceAdUnits
 {
     public const string REWARDED_VIDEO = "rewardedvideo";
     public const string INTERSTITIAL = "interstitial";
-    public const string OFFERWALL = "offerwall";
     public const string BANNER = "banner";
 }
 
@@ -31,24 +30,10 @@ public enum IronSourceBannerPosition
 
 public class IronSourceError
 {
-    readonly int code;
-    readonly string description;
-    public IronSourceError(int code, string description) { this.code = code; this.description = description; }
-    public override string ToString() { return code + " : " + description; }
 }
 
 public class IronSourcePlacement
 {
-    readonly string placementName;
-    readonly string rewardName;
-    readonly int rewardAmount;
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        this.placementName = placementName;
-        this.rewardName = rewardName;
-        this.rewardAmount = rewardAmount;
-    }
-    public override string ToString() { return placementName + " : " + rewardName + " : " + rewardAmount; }
 }
 
 public static class IronSourceEvents
@@ -203,7 +188,7 @@ public class IronSource
     {
         if (!interstitialReady || showing)
         {
-            After(0f, () => IronSourceEvents.InterstitialShowFailed(new IronSourceError(509, "No ads to show")));
+            After(0f, () => IronSourceEvents.InterstitialShowFailed(new IronSourceError()));
             return;
         }
         interstitialReady = false;
@@ -223,7 +208,7 @@ public class IronSource
     {
         if (!rewardedAvailable || showing)
         {
-            After(0f, () => IronSourceEvents.RewardedShowFailed(new IronSourceError(509, "No ads to show")));
+            After(0f, () => IronSourceEvents.RewardedShowFailed(new IronSourceError()));
             return;
         }
         rewardedAvailable = false;
@@ -236,7 +221,7 @@ public class IronSource
             After(PlaySeconds, () => {
                 showing = false;
                 IronSourceEvents.RewardedEnded();
-                IronSourceEvents.Rewarded(new IronSourcePlacement("DefaultRewardedVideo", "Virtual Item", 1));
+                IronSourceEvents.Rewarded(new IronSourcePlacement());
                 IronSourceEvents.RewardedClosed();
                 LoadRewarded();
             });

@@ -1,4 +1,4 @@
-// Stand-in for the publisher's games overlay plugin (STFJ.GamesOverlayManager, not rebuilt): keeps whether the
+// Stand-in for the publisher's games overlay plugin (STFJ.GamesOverlayManager, not rebuilt): logs whether the
 // overlay is visible; it draws nothing here.
 using UnityEngine;
 
@@ -6,17 +6,8 @@ namespace STFJ
 {
     public static class GamesOverlayManager
     {
-        /// <summary>Last value passed to SetVisible (false before any call).</summary>
-        public static bool Visible { get; private set; }
-
-        static GamesOverlayManager()
-        {
-            Stubs.Loop.OnReset += () => Visible = false;
-        }
-
         public static void SetVisible(bool visible)
         {
-            Visible = visible;
             Debug.Log("Games overlay " + (visible ? "visible" : "hidden"));
         }
     }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 public class NativeShare
 {
     private readonly List<string> files = new List<string>();
-    private string subject = "";
     private string text = "";
 
     public NativeShare AddFile(string filePath, string mime = null)
@@ -17,7 +16,6 @@ public class NativeShare
 
     public NativeShare SetSubject(string subject)
     {
-        this.subject = subject ?? "";
         return this;
     }
 

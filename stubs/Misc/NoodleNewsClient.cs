@@ -15,15 +15,11 @@ public static class NoodleNewsClient
     /// <summary>True once StartSession ran in this process.</summary>
     public static bool SessionStarted { get; private set; }
 
-    /// <summary>Tracking limited as asked by the last StartSession.</summary>
-    public static bool LimitTracking { get; private set; }
-
     static NoodleNewsClient()
     {
         Stubs.Loop.OnReset += () =>
         {
             SessionStarted = false;
-            LimitTracking = false;
             OnWillShowCreative = null;
             OnDidDismissCreative = null;
         };
@@ -32,7 +28,6 @@ public static class NoodleNewsClient
     public static void StartSession(string store, bool limitTracking)
     {
         SessionStarted = true;
-        LimitTracking = limitTracking;
         Debug.Log("News session started (store " + store + ", tracking " + (limitTracking ? "limited" : "allowed") + ")");
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the embedded web view plugin (WebViewObject, not rebuilt): keeps the page, margins and visibility;
+// Stand-in for the embedded web view plugin (WebViewObject, not rebuilt): keeps the page and visibility;
 // a URL finishes loading on a later frame (the load callback, or the error callback for a missing local file), and
 // while the view is visible with a loaded page it shows a "[web view]" line naming that page.
 using System;
@@ -7,9 +7,7 @@ using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
-    private Action<string> onMessage;
     private Action<string> onError;
-    private Action<string> onHttpError;
     private Action<string> onLoaded;
     private Action<string> onStarted;
 
@@ -17,30 +15,19 @@ public class WebViewObject : MonoBehaviour
     private string loadedUrl;
     private int loadRequest;
 
-    public int marginLeft { get; private set; }
-    public int marginTop { get; private set; }
-    public int marginRight { get; private set; }
-    public int marginBottom { get; private set; }
-
     /// <summary>The page that finished loading last, or null.</summary>
     public string Url { get { return loadedUrl; } }
 
     public void Init(Action<string> cb = null, bool transparent = false, string ua = "", Action<string> err = null,
         Action<string> httpErr = null, Action<string> ld = null, bool enableWKWebView = false, Action<string> started = null)
     {
-        onMessage = cb;
         onError = err;
-        onHttpError = httpErr;
         onLoaded = ld;
         onStarted = started;
     }
 
     public void SetMargins(int left, int top, int right, int bottom)
     {
-        marginLeft = left;
-        marginTop = top;
-        marginRight = right;
-        marginBottom = bottom;
     }
 
     public void SetVisibility(bool v)

@@ -67,8 +67,7 @@ namespace Stubs
                 foreach (KeyValuePair<string, decimal> entry in prices)
                     if (d.id.EndsWith("." + entry.Key)) { price = entry.Value; known = true; }
                 anyAvailable |= known;
-                string priceString = known ? "$" + price.ToString("0.00", CultureInfo.InvariantCulture) : "";
-                products.Add(new Product(d, new ProductMetadata(priceString, price), known));
+                products.Add(new Product(d, new ProductMetadata(price), known));
             }
             var controller = new Controller(listener, new ProductCollection(products.ToArray()));
 

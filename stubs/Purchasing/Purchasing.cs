@@ -6,17 +6,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { NonConsumable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
+        ProductUnavailable, PaymentDeclined
     }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IPurchasingModule { }
 
@@ -50,32 +49,28 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             if (definitions.Exists(d => d.id == id)) return this;
-            definitions.Add(new ProductDefinition(id, type));
+            definitions.Add(new ProductDefinition(id));
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, decimal localizedPrice)
+        public ProductMetadata(decimal localizedPrice)
         {
-            localizedPriceString = priceString;
             this.localizedPrice = localizedPrice;
         }
 
-        public string localizedPriceString { get; private set; }
         public decimal localizedPrice { get; private set; }
     }
 

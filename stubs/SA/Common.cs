@@ -1,25 +1,14 @@
-// Stand-in for the iOS native plugin's common types (SA.Common.Models.Result and Error, SA.Common.Pattern.Singleton;
+// Stand-in for the iOS native plugin's common types (SA.Common.Models.Result, SA.Common.Pattern.Singleton;
 // not rebuilt): the result of an asynchronous call, and the lazily created single instance of a service.
 using System;
 
 namespace SA.Common.Models
 {
-    public class Error
-    {
-        public Error(int code, string message) { Code = code; Message = message; }
-        public int Code { get; private set; }
-        public string Message { get; private set; }
-        public override string ToString() { return Code + ": " + Message; }
-    }
-
     public class Result
     {
-        public Result() { }
-        public Result(Error error) { Error = error; }
+        public Result(bool succeeded = true) { IsSucceeded = succeeded; }
 
-        public Error Error { get; private set; }
-        public bool IsSucceeded { get { return Error == null; } }
-        public bool IsFailed { get { return Error != null; } }
+        public bool IsSucceeded { get; private set; }
     }
 }
 

@@ -6,9 +6,6 @@ using SA.Common.Models;
 
 public class GK_LeaderboardResult : Result
 {
-    public GK_LeaderboardResult(string leaderboardId) { LeaderboardId = leaderboardId; }
-    public GK_LeaderboardResult(string leaderboardId, Error error) : base(error) { LeaderboardId = leaderboardId; }
-    public string LeaderboardId { get; private set; }
 }
 
 public static class GameCenterManager
@@ -36,7 +33,7 @@ public static class GameCenterManager
     {
         initialized = true;
         account.Authenticate(ok => {
-            Result result = ok ? new Result() : new Result(new Error(2, "The player refused to sign in"));
+            Result result = new Result(ok);
             if (OnAuthFinished != null) OnAuthFinished(result);
         });
     }

@@ -25,13 +25,11 @@ public class IOSDialog
     public event Action<IOSDialogResult> OnComplete;
 
     public string Title { get; private set; }
-    public string Message { get; private set; }
 
     public static IOSDialog Create(string title, string message, string yes = "Yes", string no = "No")
     {
         IOSDialog dialog = new IOSDialog();
         dialog.Title = title;
-        dialog.Message = message;
         Console.WriteLine("[dialog] " + title + ": " + message + " [" + yes + " / " + no + "]");
         Stubs.Loop.Later(0f, dialog.Answer);
         return dialog;

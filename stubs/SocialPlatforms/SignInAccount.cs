@@ -69,7 +69,7 @@ namespace Stubs
         {
             List<IAchievement> list = new List<IAchievement>();
             foreach (KeyValuePair<string, double> pair in achievements)
-                list.Add(new Achievement(pair.Key, pair.Value));
+                list.Add(new Achievement());
             IAchievement[] result = list.ToArray();
             int gen = generation;
             Loop.Later(0f, () => { if (gen == generation && callback != null) callback(result); });
@@ -109,12 +109,6 @@ namespace Stubs
             foreach (long s in scores)
                 if (lower ? s < best : s > best) best = s;
             return best;
-        }
-
-        public static IList<long> Reported(string board)
-        {
-            List<long> scores;
-            return boards.TryGetValue(board, out scores) ? scores.AsReadOnly() : new List<long>().AsReadOnly();
         }
 
         // Shows one board, or every board when board is null or empty.

@@ -6,13 +6,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
-    {
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface ILocalUser : IUserProfile
+    public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
         bool authenticated { get; }
@@ -20,9 +14,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface IAchievement
     {
-        string id { get; set; }
-        double percentCompleted { get; set; }
-        bool completed { get; }
     }
 
     public interface ISocialPlatform
@@ -30,8 +21,6 @@ namespace UnityEngine.SocialPlatforms
         ILocalUser localUser { get; }
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
         void LoadAchievements(Action<IAchievement[]> callback);
-        void ReportScore(long score, string board, Action<bool> callback);
-        void ShowLeaderboardUI();
     }
 
     // The engine's own platform, active until the game activates another.
@@ -50,14 +39,6 @@ namespace UnityEngine.SocialPlatforms
         }
 
         public void LoadAchievements(Action<IAchievement[]> callback) { account.LoadAchievements(callback); }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            Stubs.Leaderboards.Report(board, score);
-            Stubs.Loop.Later(0f, () => { if (callback != null) callback(true); });
-        }
-
-        public void ShowLeaderboardUI() { Stubs.Leaderboards.Show(null); }
     }
 }
 
@@ -70,21 +51,10 @@ namespace UnityEngine.SocialPlatforms.Impl
 
         public void Authenticate(Action<bool> callback) { account.Authenticate(callback); }
         public bool authenticated { get { return account.Authenticated; } }
-        public string userName { get { return account.UserName; } }
-        public string id { get { return account.Id; } }
     }
 
     public class Achievement : IAchievement
     {
-        public Achievement(string id, double percentCompleted)
-        {
-            this.id = id;
-            this.percentCompleted = percentCompleted;
-        }
-
-        public string id { get; set; }
-        public double percentCompleted { get; set; }
-        public bool completed { get { return percentCompleted >= 100.0; } }
     }
 }
 
@@ -108,12 +78,5 @@ namespace UnityEngine
         }
 
         public static void LoadAchievements(Action<IAchievement[]> callback) { Active.LoadAchievements(callback); }
-
-        public static void ReportScore(long score, string board, Action<bool> callback)
-        {
-            Active.ReportScore(score, board, callback);
-        }
-
-        public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop (engine, not rebuilt): frames over a simulated clock. Each Step:
-// advance Time, run pending Starts, Update, Invokes, coroutines, the Tick event (tweens), LateUpdate, end-of-frame
+// advance Time, run pending Starts, Update, coroutines, the Tick event (tweens), LateUpdate, end-of-frame
 // coroutines, due Later actions, then removal of destroyed objects. Also the lifecycle (Awake/OnEnable/OnDisable/
 // OnDestroy), the back key, application pause/quit and Reset between scenes.
 using System;
@@ -19,20 +19,10 @@ namespace Stubs
             public Action action;
         }
 
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public double due;
-            public float repeat;
-            public bool cancelled;
-        }
-
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();
         private static readonly List<Behaviour> pendingStart = new List<Behaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static readonly List<LaterEntry> later = new List<LaterEntry>();
         private static readonly List<Object> pendingRemoval = new List<Object>();
         private static bool pendingBack;
@@ -44,8 +34,6 @@ namespace Stubs
 
         public static event Action<float> Tick;
         public static event Action OnReset;
-
-        public static int Frame { get { return Time.s_Frame; } }
 
         // Live root objects (no parent, not destroyed), in order.
         public static List<GameObject> Roots
@@ -72,7 +60,6 @@ namespace Stubs
                 int rate = Application.targetFrameRate;
                 float dt = rate > 0 ? 1f / rate : 1f / 60f;
                 Time.s_Frame++;
-                Time.s_UnscaledDelta = dt;
                 Time.s_Unscaled += dt;
                 Time.s_Delta = dt * Time.timeScale;
                 Time.s_Time += Time.s_Delta;
@@ -87,7 +74,6 @@ namespace Stubs
                 {
                     if (b.started && b.isActiveAndEnabled) CallCached(b, "Update");
                 }
-                RunInvokes();
                 RunCoroutines(false);
                 RaiseTick(Time.s_Delta);
                 foreach (Behaviour b in behaviours.ToArray())
@@ -121,8 +107,6 @@ namespace Stubs
                 later.Add(new LaterEntry { due = Time.s_Time + seconds, frame = Time.s_Frame, action = action });
             }
         }
-
-        internal static void LaterInternal(float seconds, Action action) { Later(seconds, action); }
 
         private static void RunLater()
         {
@@ -178,7 +162,7 @@ namespace Stubs
             return key == KeyCode.Escape && backFrame > 0 && backFrame + framesLater == Time.s_Frame;
         }
 
-        // Forgets every object (no messages), coroutine, invoke and Later action; the clock goes back to 0.
+        // Forgets every object (no messages), coroutine and Later action; the clock goes back to 0.
         public static void Reset()
         {
             if (stepping) throw new InvalidOperationException("Stubs.Loop.Reset called during a frame.");
@@ -192,7 +176,6 @@ namespace Stubs
             behaviours.Clear();
             pendingStart.Clear();
             coroutines.Clear();
-            invokes.Clear();
             lock (later) later.Clear();
             pendingRemoval.Clear();
             pendingBack = false;
@@ -229,8 +212,6 @@ namespace Stubs
             }
             return list;
         }
-
-        internal static int RootIndex(GameObject go) { return IndexOfRef(Roots, go); }
 
         internal static void SetRootIndex(GameObject go, int index)
         {
@@ -323,7 +304,7 @@ namespace Stubs
                     any = true;
                     IEnumerator routine = CallCached(b, "Start") as IEnumerator;
                     MonoBehaviour mb = b as MonoBehaviour;
-                    if (routine != null && mb != null && !mb.destroyed) StartCoroutine(mb, routine, "Start");
+                    if (routine != null && mb != null && !mb.destroyed) StartCoroutine(mb, routine);
                 }
                 if (!any) break;
             }
@@ -352,7 +333,7 @@ namespace Stubs
             {
                 DisableBehaviour(b);
                 MonoBehaviour mb = b as MonoBehaviour;
-                if (mb != null) { StopCoroutines(mb, null); CancelInvoke(mb, null); }
+                if (mb != null) StopCoroutines(mb, null);
                 if (b.awoken) CallCached(b, "OnDestroy");
             }
             c.destroyed = true;
@@ -371,7 +352,7 @@ namespace Stubs
                     if (b == null || b.destroyed) continue;
                     DisableBehaviour(b);
                     MonoBehaviour mb = b as MonoBehaviour;
-                    if (mb != null) { StopCoroutines(mb, null); CancelInvoke(mb, null); }
+                    if (mb != null) StopCoroutines(mb, null);
                 }
             }
             foreach (GameObject g in tree)
@@ -420,14 +401,14 @@ namespace Stubs
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (owner.destroyed || !owner.gameObject.activeInHierarchy)
             {
                 LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine(owner, routine, methodName);
+            Coroutine c = new Coroutine(owner, routine);
             coroutines.Add(c);
             Advance(c);
             return c;
@@ -540,49 +521,6 @@ namespace Stubs
                 if (ready && !c.done) Advance(c);
             }
             coroutines.RemoveAll(c => c.done);
-        }
-
-        // ---- Invoke ----
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.s_Time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) e.cancelled = true;
-            }
-            invokes.RemoveAll(e => e.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) return true;
-            }
-            return false;
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry e in invokes.ToArray())
-            {
-                if (e.cancelled || e.owner.destroyed) { e.cancelled = true; continue; }
-                if (Time.s_Time + 1e-6 < e.due) continue;
-                if (e.repeat > 0f) e.due += e.repeat;
-                else e.cancelled = true;
-                if (e.owner.isActiveAndEnabled || e.repeat <= 0f)
-                {
-                    System.Reflection.MethodInfo m = Messages.Find(e.owner.GetType(), e.method, 0);
-                    if (m != null) Messages.Invoke(m, e.owner, null);
-                    else LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
-                }
-            }
-            invokes.RemoveAll(e => e.cancelled);
         }
 
         // List search by reference (a destroyed Object equals every other destroyed one, as in the engine).

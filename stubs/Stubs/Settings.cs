@@ -34,14 +34,6 @@ namespace Stubs
             return fallback;
         }
 
-        public static float GetFloat(string key, float fallback)
-        {
-            string s = Get(key, null);
-            float v;
-            if (s != null && float.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out v)) return v;
-            return fallback;
-        }
-
         public static void Set(string key, string value)
         {
             string before = Get(key, null);

@@ -8,8 +8,7 @@ namespace TMPro
     {
         TopLeft = 257,
         Left = 513,
-        Center = 514,
-        Right = 516
+        Center = 514
     }
 
     public abstract class TMP_Text : UnityEngine.UI.Graphic

@@ -3,40 +3,18 @@
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class AbstractEventData
+    public class BaseEventData
     {
-        protected bool m_Used;
-
-        public virtual void Use()
-        {
-            m_Used = true;
-        }
-
-        public virtual bool used
-        {
-            get { return m_Used; }
-        }
-    }
-
-    public class BaseEventData : AbstractEventData
-    {
-        private readonly EventSystem m_EventSystem;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            m_EventSystem = eventSystem;
         }
-
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -44,7 +22,6 @@ namespace UnityEngine.EventSystems
             button = InputButton.Left;
         }
 
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Events (engine, not rebuilt): UnityAction delegates and UnityEvent / UnityEvent<T>
-// with AddListener, RemoveListener, RemoveAllListeners and Invoke (listeners run in the order added).
+// with AddListener, RemoveListener and Invoke (listeners run in the order added).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -17,11 +17,6 @@ namespace UnityEngine.Events
         protected List<System.Delegate> listeners
         {
             get { return m_Listeners ?? (m_Listeners = new List<System.Delegate>()); }
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
         }
 
         protected void Remove(System.Delegate call)

@@ -24,12 +24,8 @@ namespace UnityEngine.UI
             return m_Interactable && CanvasGroup.Allows(transform, true);
         }
 
-        protected bool isPointerInside { get; set; }
-        protected bool isPointerDown { get; set; }
-
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = true;
             SetAnimatorState("Pressed");
         }
 
@@ -42,18 +38,15 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerUp(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false;
             SetAnimatorState("Normal");
         }
 
         public virtual void OnPointerEnter(PointerEventData eventData)
         {
-            isPointerInside = true;
         }
 
         public virtual void OnPointerExit(PointerEventData eventData)
         {
-            isPointerInside = false;
         }
     }
 

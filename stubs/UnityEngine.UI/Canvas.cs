@@ -1,23 +1,13 @@
 // Stand-in for Unity's UnityEngine.Canvas, UnityEngine.CanvasGroup (engine) and UnityEngine.UI.CanvasScaler (UI
 // package), not rebuilt. Canvas.ForceUpdateCanvases lays out every active GridLayoutGroup now; a CanvasGroup's
 // interactable and blocksRaycasts gate input to it and its children (Stubs.Pointer, Selectable); CanvasScaler
-// keeps the reference resolution and the width/height match and reports the scale they give on this screen.
-using System;
+// keeps the scale mode, the reference resolution and the width/height match.
 
 namespace UnityEngine
 {
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        [SerializeField]
-        private int m_SortingOrder;
-
-        public int sortingOrder
-        {
-            get { return m_SortingOrder; }
-            set { m_SortingOrder = value; }
-        }
-
         public static void ForceUpdateCanvases()
         {
             foreach (UI.LayoutGroup group in Object.FindObjectsOfType<UI.LayoutGroup>())
@@ -85,15 +75,12 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : EventSystems.UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
 
         [SerializeField]
         protected ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
         [SerializeField]
         protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
-        [SerializeField]
-        protected ScreenMatchMode m_ScreenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
         [SerializeField]
         protected float m_MatchWidthOrHeight = 0f;
 
@@ -109,35 +96,10 @@ namespace UnityEngine.UI
             set { m_ReferenceResolution = value; }
         }
 
-        public ScreenMatchMode screenMatchMode
-        {
-            get { return m_ScreenMatchMode; }
-            set { m_ScreenMatchMode = value; }
-        }
-
         public float matchWidthOrHeight
         {
             get { return m_MatchWidthOrHeight; }
             set { m_MatchWidthOrHeight = Mathf.Clamp01(value); }
-        }
-
-        // Screen pixels per canvas unit, as the engine works it out for this screen.
-        public float scaleFactor
-        {
-            get
-            {
-                if (m_UiScaleMode != ScaleMode.ScaleWithScreenSize) return 1f;
-                float w = Screen.width / m_ReferenceResolution.x;
-                float h = Screen.height / m_ReferenceResolution.y;
-                switch (m_ScreenMatchMode)
-                {
-                    case ScreenMatchMode.Expand: return Mathf.Min(w, h);
-                    case ScreenMatchMode.Shrink: return Mathf.Max(w, h);
-                    default:
-                        float log = Mathf.Lerp((float)Math.Log(w, 2), (float)Math.Log(h, 2), m_MatchWidthOrHeight);
-                        return (float)Math.Pow(2, log);
-                }
-            }
         }
     }
 }

@@ -25,7 +25,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
+        public enum Constraint { Flexible = 0, FixedColumnCount = 1 }
 
         [SerializeField]
         protected Vector2 m_CellSize = new Vector2(100, 100);
@@ -76,10 +76,6 @@ namespace UnityEngine.UI
             if (m_Constraint == Constraint.FixedColumnCount)
             {
                 columns = m_ConstraintCount;
-            }
-            else if (m_Constraint == Constraint.FixedRowCount)
-            {
-                columns = Mathf.CeilToInt(children.Count / (float)m_ConstraintCount - 0.001f);
             }
             else
             {

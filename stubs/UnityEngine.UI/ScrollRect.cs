@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect (UI package, not rebuilt): dragging moves the content with the
 // pointer; after a drag (or when the game sets velocity) the content keeps moving by velocity each frame and slows
-// down (decelerationRate per second); an Elastic rect pulls content that left its bounds back in; onValueChanged
+// down (deceleration rate per second); an Elastic rect pulls content that left its bounds back in; onValueChanged
 // is raised with normalizedPosition whenever the content moved. The viewport (this object's RectTransform when
 // unset) is taken to be the content's parent, as in the engine's usual set-up.
 using System;
@@ -12,7 +12,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Unrestricted, Elastic }
 
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
@@ -51,9 +51,6 @@ namespace UnityEngine.UI
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
-        public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-        public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
@@ -79,11 +76,6 @@ namespace UnityEngine.UI
             return distance / range;
         }
 
-        public virtual void StopMovement()
-        {
-            m_Velocity = Vector2.zero;
-        }
-
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
@@ -104,7 +96,7 @@ namespace UnityEngine.UI
             Vector2 pointerDelta = ScreenToView(eventData.position) - m_PointerStartLocalCursor;
             Vector2 position = m_ContentStartPosition + pointerDelta;
 
-            // Past the edge the content follows the pointer less and less (elastic) or not at all (clamped).
+            // Past the edge the content follows the pointer less and less (elastic).
             Vector2 offset = CalculateOffset(position - (Vector2)m_Content.localPosition);
             position += offset;
             if (m_MovementType == MovementType.Elastic)
@@ -156,10 +148,6 @@ namespace UnityEngine.UI
                     {
                         m_Velocity[axis] = 0;
                     }
-                }
-                if (m_MovementType == MovementType.Clamped)
-                {
-                    position += CalculateOffset(position - (Vector2)m_Content.localPosition);
                 }
                 SetContentPosition(position);
             }

@@ -27,18 +27,6 @@ namespace UnityEngine
             return r == null ? default(T) : (T)r;
         }
 
-        public void Call(string methodName, params object[] args) { Invoke(methodName, args); }
-
-        public T CallStatic<T>(string methodName, params object[] args)
-        {
-            throw new AndroidJavaException("java.lang.NoSuchMethodError: no static method " + methodName + " in " + className);
-        }
-
-        public void CallStatic(string methodName, params object[] args)
-        {
-            throw new AndroidJavaException("java.lang.NoSuchMethodError: no static method " + methodName + " in " + className);
-        }
-
         public T GetStatic<T>(string fieldName)
         {
             if (className == PlayerClass && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))

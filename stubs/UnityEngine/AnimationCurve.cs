@@ -23,25 +23,7 @@ namespace UnityEngine
     {
         private List<Keyframe> m_Keys = new List<Keyframe>();
 
-        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { if (keys != null) { m_Keys.AddRange(keys); Sort(); } }
-
-        public Keyframe[] keys
-        {
-            get { return m_Keys.ToArray(); }
-            set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); Sort(); }
-        }
-        public int length { get { return m_Keys.Count; } }
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Count; i++) if (m_Keys[i].time == key.time) return -1;
-            m_Keys.Add(key);
-            Sort();
-            return m_Keys.IndexOf(key);
-        }
 
         private void Sort() { m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
 
@@ -64,22 +46,6 @@ namespace UnityEngine
             float h01 = -2f * t3 + 3f * t2;
             float h11 = t3 - t2;
             return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
         }
     }
 }

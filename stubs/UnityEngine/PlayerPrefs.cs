@@ -10,11 +10,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public static class PlayerPrefs
     {
         private struct Entry
@@ -137,7 +132,6 @@ namespace UnityEngine
             if (TryGet(key, 'i', out s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v)) return v;
             return defaultValue;
         }
-        public static int GetInt(string key) { return GetInt(key, 0); }
 
         public static float GetFloat(string key, float defaultValue)
         {
@@ -146,14 +140,12 @@ namespace UnityEngine
             if (TryGet(key, 'f', out s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) return v;
             return defaultValue;
         }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
 
         public static string GetString(string key, string defaultValue)
         {
             string s;
             return TryGet(key, 's', out s) ? s : defaultValue;
         }
-        public static string GetString(string key) { return GetString(key, ""); }
 
         public static bool HasKey(string key)
         {

@@ -50,25 +50,5 @@ namespace UnityEngine
             uint span = (uint)(max - min);
             return min + (int)(NextUInt() % span);
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
-        }
-
-        public struct State
-        {
-            internal uint a, b, c, d;
-        }
-
-        public static State state
-        {
-            get { EnsureSeeded(); return new State { a = s0, b = s1, c = s2, d = s3 }; }
-            set { s0 = value.a; s1 = value.b; s2 = value.c; s3 = value.d; seeded = true; }
-        }
     }
 }

@@ -7,8 +7,6 @@ namespace UnityEngine
         public static int width { get { return Stubs.Settings.GetInt("SCREEN_WIDTH", 1125); } }
         public static int height { get { return Stubs.Settings.GetInt("SCREEN_HEIGHT", 2436); } }
 
-        public static bool autorotateToPortrait { get; set; } = true;
-        public static bool autorotateToPortraitUpsideDown { get; set; } = true;
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
     }

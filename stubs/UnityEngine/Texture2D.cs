@@ -8,13 +8,8 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5,
         RGB565 = 7,
-        BGRA32 = 14,
     }
 
     public class Texture : Object
@@ -30,8 +25,6 @@ namespace UnityEngine
         private readonly TextureFormat m_Format;
         private readonly Color32[] m_Pixels; // row 0 is the bottom row, as in Unity
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions must be positive");
@@ -44,20 +37,6 @@ namespace UnityEngine
 
         public override int width { get { return m_Width; } set { throw new InvalidOperationException("Texture2D size is fixed"); } }
         public override int height { get { return m_Height; } set { throw new InvalidOperationException("Texture2D size is fixed"); } }
-        public TextureFormat format { get { return m_Format; } }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, m_Width - 1);
-            y = Mathf.Clamp(y, 0, m_Height - 1);
-            return m_Pixels[y * m_Width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            m_Pixels[y * m_Width + x] = color;
-        }
 
         /// <summary>Copies the screen area into the texture at (destX, destY). Nothing is drawn, so the area is opaque black.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
@@ -80,8 +59,6 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         /// <summary>PNG of the texture: RGB for formats without alpha, else RGBA; 8 bits a channel.</summary>
         public byte[] EncodeToPNG()

@@ -104,10 +104,6 @@ namespace UnityEngine
             m_Done = true;
         }
 
-        public string url { get { return m_Url; } }
-        public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
-
         /// <summary>Null on success, else what went wrong.</summary>
         public string error { get { return m_Done ? m_Error : null; } }
 

@@ -1,6 +1,6 @@
 // Stand-in for the 2D Toolkit tk2dCameraAnchor (tk2d, global namespace, not rebuilt): keeps its object at a
-// point of the screen (a corner, an edge middle or the centre, plus an offset in pixels), seen through the
-// anchor camera (Camera.main when unset), so things placed under it follow the screen's shape.
+// point of the screen (the upper left corner or the middle of the lower edge, plus an offset in pixels), seen
+// through the anchor camera (Camera.main when unset), so things placed under it follow the screen's shape.
 using UnityEngine;
 
 public class tk2dCameraAnchor : MonoBehaviour
@@ -18,18 +18,6 @@ public class tk2dCameraAnchor : MonoBehaviour
     {
         get { return anchor; }
         set { anchor = value; UpdateAnchor(); }
-    }
-
-    public Vector2 AnchorOffsetPixels
-    {
-        get { return offset; }
-        set { offset = value; UpdateAnchor(); }
-    }
-
-    public Camera AnchorCamera
-    {
-        get { return _anchorCamera; }
-        set { _anchorCamera = value; UpdateAnchor(); }
     }
 
     void Start()

@@ -6,9 +6,8 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 {
     public enum Anchor
     {
-        LowerLeft, LowerCenter, LowerRight,
-        MiddleLeft, MiddleCenter, MiddleRight,
-        UpperLeft, UpperCenter, UpperRight
+        LowerCenter = 1,
+        UpperLeft = 6
     }
 
     [SerializeField]

@@ -1,4 +1,4 @@
-// Stand-in for Unity's built-in components Camera, Collider, BoxCollider, Renderer, SpriteRenderer and MeshRenderer
+// Stand-in for Unity's built-in components Camera, Collider, BoxCollider, Renderer and SpriteRenderer
 // (engine, not rebuilt): nothing is drawn; they hold their settings, and the orthographic Camera converts between
 // world points and screen pixels (Screen.width x Screen.height).
 namespace UnityEngine
@@ -22,10 +22,6 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
-        public float aspect { get { return Screen.height > 0 ? Screen.width / (float)Screen.height : 1f; } }
 
         // Screen pixels per world unit: the camera's height (2 * orthographicSize) fills the screen height.
         private float PixelsPerUnit
@@ -52,47 +48,25 @@ namespace UnityEngine
                 (position.y - Screen.height * 0.5f) / ppu + cam.y,
                 cam.z + position.z);
         }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 s = WorldToScreenPoint(position);
-            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            return ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
-        }
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
 
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public int sortingLayerID;
     }
 
     public sealed class SpriteRenderer : Renderer
     {
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
-    }
-
-    public sealed class MeshRenderer : Renderer
-    {
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's coroutine types (engine, not rebuilt): Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForEndOfFrame, CustomYieldInstruction (keepWaiting), WaitUntil, WaitWhile. Stubs.Loop runs them.
-using System;
+// WaitForEndOfFrame, CustomYieldInstruction (keepWaiting). Stubs.Loop runs them.
 using System.Collections;
 
 namespace UnityEngine
@@ -10,8 +9,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator Routine;
-        internal readonly string MethodName;
         internal readonly System.Collections.Generic.List<IEnumerator> stack = new System.Collections.Generic.List<IEnumerator>();
         internal bool done;
 
@@ -22,11 +19,9 @@ namespace UnityEngine
         internal Coroutine waitFor;
         internal CustomYieldInstruction custom;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            Routine = routine;
-            MethodName = methodName;
             stack.Add(routine);
         }
     }
@@ -48,19 +43,5 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
 
         public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
     }
 }

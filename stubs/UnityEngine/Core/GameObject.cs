@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.GameObject (engine, not rebuilt): components, active state (activation runs
 // Awake/OnEnable, deactivation OnDisable and stops coroutines), tag, GetComponent* of a class or an interface,
-// SendMessage by name (private methods too), FindGameObjectWithTag / Find.
+// SendMessage by name (private methods too), FindGameObjectWithTag.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum SendMessageOptions
     {
         RequireReceiver = 0,
-        DontRequireReceiver = 1
     }
 
     public sealed class GameObject : Object
@@ -22,8 +21,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -31,12 +28,6 @@ namespace UnityEngine
             m_Transform.m_GameObject = this;
             components.Add(m_Transform);
             Stubs.Loop.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            if (components == null) return;
-            foreach (Type t in components) AddComponent(t);
         }
 
         // Made by the copy in Instantiate: no components yet, not active until the copy is complete.
@@ -80,8 +71,6 @@ namespace UnityEngine
                 else Stubs.Loop.DeactivateTree(this);
             }
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         // ---- components ----
 
@@ -171,21 +160,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (Live(c) && c.GetType().Name == type) return c;
-            }
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -196,37 +170,12 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in components)
-            {
-                if (Live(c) && type.IsInstanceOfType(c)) list.Add(c);
-            }
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(this, type, includeInactive, list, true);
-            return list.Count > 0 ? list[0] : null;
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -238,19 +187,6 @@ namespace UnityEngine
             T[] result = new T[list.Count];
             for (int i = 0; i < list.Count; i++) result[i] = (T)(object)list[i];
             return result;
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(this, type, includeInactive, list, false);
-            return list.ToArray();
         }
 
         private static bool CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> list, bool firstOnly)
@@ -285,26 +221,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-                list.AddRange(t.m_GameObject.GetComponents<T>());
-            }
-            return list.ToArray();
-        }
-
         // ---- messages ----
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver, false); }
 
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver, true); }
-
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options, false); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { SendMessage(methodName, value, options, true); }
 
         private void SendMessage(string methodName, object value, SendMessageOptions options, bool hasValue)
         {
@@ -322,19 +243,6 @@ namespace UnityEngine
             }
         }
 
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver, parameter != null);
-            foreach (Transform child in m_Transform.m_Children.ToArray())
-            {
-                if (child.m_GameObject.activeInHierarchy) child.m_GameObject.BroadcastMessage(methodName, parameter, options);
-            }
-        }
-
         // ---- find ----
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -345,48 +253,10 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in Stubs.Loop.AllGameObjects())
-            {
-                if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-            }
-            return list.ToArray();
-        }
-
-        // An active object by name, or by a path "a/b/c" from a root object.
-        public static GameObject Find(string name)
-        {
-            if (name == null) return null;
-            if (name.Contains("/"))
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string first = slash < 0 ? path : path.Substring(0, slash);
-                foreach (GameObject root in Stubs.Loop.Roots)
-                {
-                    if (root.name != first || !root.activeInHierarchy) continue;
-                    if (slash < 0) return root;
-                    Transform t = root.transform.Find(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
-            foreach (GameObject go in Stubs.Loop.AllGameObjects())
-            {
-                if (go.name == name && go.activeInHierarchy) return go;
-            }
-            return null;
-        }
     }
 
     public class MissingReferenceException : Exception
     {
-        public MissingReferenceException() { }
         public MissingReferenceException(string message) : base(message) { }
     }
 }

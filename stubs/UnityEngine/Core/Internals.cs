@@ -60,11 +60,6 @@ namespace Stubs
             return found;
         }
 
-        internal static bool Has(object target, string name)
-        {
-            return Candidates(target.GetType(), name).Length > 0;
-        }
-
         // Calls the message if the object has it (with exactly these arguments); exceptions are logged, as the engine does.
         internal static object Call(object target, string name, params object[] args)
         {

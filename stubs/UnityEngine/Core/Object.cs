@@ -20,8 +20,6 @@ namespace UnityEngine
             set { m_Name = value ?? string.Empty; }
         }
 
-        public int GetInstanceID() { return instanceId; }
-
         internal void ResetIdentity() { instanceId = nextInstanceId++; destroyed = false; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -53,34 +51,9 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        public static Object Instantiate(Object original)
-        {
-            return Stubs.Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static Object Instantiate(Object original, Transform parent)
         {
             return Stubs.Cloner.Instantiate(original, parent, true, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Stubs.Cloner.Instantiate(original, parent, true, instantiateInWorldSpace, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Stubs.Cloner.Instantiate(original, null, false, false, position, rotation, true);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Stubs.Cloner.Instantiate(original, parent, true, false, position, rotation, true);
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiate((Object)original);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
@@ -88,40 +61,9 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, parent);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
         // ---- Destroy ----
 
         public static void Destroy(Object obj)
-        {
-            Stubs.Loop.DestroyObject(obj);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0f) { Destroy(obj); return; }
-            Stubs.Loop.LaterInternal(t, () => Destroy(obj));
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Stubs.Loop.DestroyObject(obj);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             Stubs.Loop.DestroyObject(obj);
         }
@@ -145,21 +87,10 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Stubs.Loop.FindAll(type, false).ToArray();
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             List<Object> all = Stubs.Loop.FindAll(typeof(T), false);
             return all.Count > 0 ? (T)all[0] : null;
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            List<Object> all = Stubs.Loop.FindAll(type, false);
-            return all.Count > 0 ? all[0] : null;
         }
     }
 

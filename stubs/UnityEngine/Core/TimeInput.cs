@@ -7,17 +7,11 @@ namespace UnityEngine
         internal static double s_Time;
         internal static double s_Unscaled;
         internal static float s_Delta;
-        internal static float s_UnscaledDelta;
         internal static int s_Frame;
         private static float s_TimeScale = 1f;
 
         public static float time { get { return (float)s_Time; } }
         public static float deltaTime { get { return s_Delta; } }
-        public static float unscaledTime { get { return (float)s_Unscaled; } }
-        public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
-        public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
-        public static float timeSinceLevelLoad { get { return (float)s_Time; } }
-        public static int frameCount { get { return s_Frame; } }
 
         public static float timeScale
         {
@@ -27,7 +21,7 @@ namespace UnityEngine
 
         internal static void ResetClock()
         {
-            s_Time = 0; s_Unscaled = 0; s_Delta = 0f; s_UnscaledDelta = 0f; s_Frame = 0; s_TimeScale = 1f;
+            s_Time = 0; s_Unscaled = 0; s_Delta = 0f; s_Frame = 0; s_TimeScale = 1f;
         }
     }
 
@@ -37,27 +31,10 @@ namespace UnityEngine
 
         // The key is released one frame after it went down, as on a device.
         public static bool GetKeyUp(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key, 1); }
-
-        public static bool GetKey(KeyCode key) { return Stubs.Loop.KeyPressedThisFrame(key); }
-
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-
-        public static int touchCount { get { return 0; } }
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        Menu = 319,
-        Mouse0 = 323
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Transform and RectTransform (engine, not rebuilt): the parent/children tree
-// (sibling order, Find, enumeration), local and world position/rotation/scale, and a RectTransform's size and rect.
+// (sibling order, enumeration), local and world position/rotation/scale, and a RectTransform's size and rect.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,8 +24,6 @@ namespace UnityEngine
             get { return m_Parent; }
             set { SetParent(value, true); }
         }
-
-        public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -84,60 +82,9 @@ namespace UnityEngine
             return m_Children.ToArray().GetEnumerator();
         }
 
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while ((object)t.m_Parent != null) t = t.m_Parent;
-                return t;
-            }
-        }
-
-        // A direct child by name, or a path "a/b" below this transform (inactive children too).
-        public Transform Find(string n)
-        {
-            if (n == null) return null;
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                if (part.Length == 0) continue;
-                Transform next = null;
-                foreach (Transform c in t.m_Children)
-                {
-                    if (!c.destroyed && c.name == part) { next = c; break; }
-                }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-
-        public Transform FindChild(string n) { return Find(n); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; (object)t != null; t = t.m_Parent)
-            {
-                if (ReferenceEquals(t, p)) return true;
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-
         private List<Transform> Siblings()
         {
             return (object)m_Parent != null ? m_Parent.m_Children : null;
-        }
-
-        public int GetSiblingIndex()
-        {
-            List<Transform> s = Siblings();
-            return s != null ? Stubs.Loop.IndexOfRef(s, this) : Stubs.Loop.RootIndex(m_GameObject);
         }
 
         public void SetSiblingIndex(int index)
@@ -192,12 +139,6 @@ namespace UnityEngine
             set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get
@@ -210,10 +151,6 @@ namespace UnityEngine
                 return s;
             }
         }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -229,12 +166,6 @@ namespace UnityEngine
             return new Vector3(Div(r.x, m_LocalScale.x), Div(r.y, m_LocalScale.y), Div(r.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
     }
 
@@ -244,18 +175,6 @@ namespace UnityEngine
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100f, 100f);
-
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
 
         // The size the parent gives through the anchors, plus sizeDelta; a root stretches over the screen.
         public Rect rect
@@ -275,7 +194,6 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }
