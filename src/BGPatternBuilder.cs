@@ -32,17 +32,14 @@ public class BGPatternBuilder : MonoBehaviour
 
     void Awake()
     {
-        if (patterns == null || patterns.Count == 0)
+        patterns = new List<Pattern>
         {
-            patterns = new List<Pattern>
-            {
-                new Pattern("felt", new Color(0.2f, 0.45f, 0.33f)),
-                new Pattern("ocean", new Color(0.17f, 0.36f, 0.52f)),
-                new Pattern("plum", new Color(0.38f, 0.22f, 0.38f)),
-                new Pattern("sand", new Color(0.72f, 0.64f, 0.5f)),
-                new Pattern("slate", new Color(0.25f, 0.27f, 0.3f)),
-            };
-        }
+            new Pattern("felt", new Color(0.2f, 0.45f, 0.33f)),
+            new Pattern("ocean", new Color(0.17f, 0.36f, 0.52f)),
+            new Pattern("plum", new Color(0.38f, 0.22f, 0.38f)),
+            new Pattern("sand", new Color(0.72f, 0.64f, 0.5f)),
+            new Pattern("slate", new Color(0.25f, 0.27f, 0.3f)),
+        };
 
         curPattern = ObscuredPrefs.GetInt("bgPattern", 0);
 

@@ -10,7 +10,7 @@ using TMPro;
 /// card lying on it there (attachedCard), moves itself between piles, turns, shows hints, and
 /// takes the player's taps and drags.
 /// </summary>
-public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+public class CardInfo : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public HandManager parentHand;
     public int cardID;
@@ -56,15 +56,13 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     static readonly string[] suitNames = { "spades", "hearts", "clubs", "diamonds", "stars" };
 
-    // A move waits one frame (so moveDelay set after moveToPile counts), then tweens.
-    bool pendingMove;
+    // A move waits one frame (so moveDelay set after moveToPile counts), then tweens. pendingRun is
+    // the run whose move the card waits for; a newer move of the card takes it over.
+    List<CardInfo> pendingRun;
     float pendingDelay;
-    int moveToken;
-    Vector3 targetLocal;
-    float moveEndTime;
 
-    bool revealPending;
-    int revealToken;
+    // A reveal waiting for its time (null when none); hide or a newer reveal drops it.
+    object pendingReveal;
 
     bool sampling;
     int sampleToken;
@@ -74,7 +72,6 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     bool pulsing;
 
     bool dragging;
-    bool dragged;
     Vector3 grabOffset;
     float dragStartScreenY;
     List<CardInfo> dragRun;
@@ -83,63 +80,39 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     Vector3 valueScale;
 
     /// <summary>
-    /// Resets a (possibly pooled) card to the given values.
+    /// Sets a (possibly pooled) card to the given values; what a pooled card was doing was
+    /// dropped when it was switched off (OnDisable).
     /// </summary>
     public void init(CardValues values, bool faceUp, UpDownManager manager)
     {
-        if (gameObject.activeInHierarchy)
-            LeanTween.cancel(gameObject);
+        LeanTween.cancel(gameObject);
 
         suit = values.suit;
         value = values.value;
         this.faceUp = faceUp;
         dropShadowActive = faceUp;
         gameManager = manager;
-
-        parentHand = null;
-        attachedCard = null;
-        moveLock = false;
-        moveDelay = 0;
         orderInHand = 0;
-        yDragDist = 0;
 
-        pendingMove = false;
-        pendingDelay = 0;
-        moveToken++;
-        revealPending = false;
-        revealToken++;
-        sampling = false;
-        sampleToken++;
-        pulsing = false;
-        dragging = false;
-        dragged = false;
-
-        gameObject.name = "card " + value + " " + suitName(suit);
+        gameObject.name = "card " + value + " " + suitNames[suit];
 
         setupCardArt();
         updateArtLayers(0);
     }
 
+    // Switching a card off stops its coroutines: the move, reveal and hint they were running are
+    // dropped with them.
     void OnDisable()
     {
-        pendingMove = false;
+        pendingRun = null;
+        pendingDelay = 0;
+        moveDelay = 0;
+        moveLock = false;
+        pendingReveal = null;
         sampling = false;
+        sampleRun = null;
         pulsing = false;
         dragging = false;
-        moveLock = false;
-    }
-
-    static string suitName(int s)
-    {
-        if (s >= 0 && s < suitNames.Length)
-            return suitNames[s];
-
-        return "suit" + s;
-    }
-
-    UpDownManager manager()
-    {
-        return gameManager != null ? gameManager : UpDownManager.Instance;
     }
 
     //////////////////////////// piles ////////////////////////////
@@ -149,12 +122,10 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     /// </summary>
     public void AddToHand(HandManager pile)
     {
-        if (parentHand != null && parentHand != pile)
-            parentHand.removeCard(this);
-
         parentHand = pile;
         transform.SetParent(pile.transform, true);
-        pile.addCard(this);
+        pile.cards.Add(this);
+        pile.relinkCards();
 
         startMove(new List<CardInfo> { this });
     }
@@ -168,9 +139,6 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     {
         HandManager oldPile = parentHand;
 
-        if (pile == null)
-            return;
-
         cancelSampleMove();
 
         if (pile == oldPile)
@@ -182,36 +150,25 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         List<CardInfo> run = getRun();
         UpDownManager m = gameManager;
 
-        CardInfo uncovered = null;
-
-        if (oldPile != null)
-        {
-            int index = oldPile.cards.IndexOf(this);
-
-            if (index > 0)
-                uncovered = oldPile.cards[index - 1];
-        }
+        int index = oldPile.cards.IndexOf(this);
+        CardInfo uncovered = index > 0 ? oldPile.cards[index - 1] : null;
 
         // Only columns turn up the card a move leaves on top.
-        bool uncoversFaceDownCard = uncovered != null && !uncovered.faceUp && !uncovered.revealPending &&
-            m != null && m.tableau != null && m.tableau.Contains(oldPile);
+        bool uncoversFaceDownCard = uncovered != null && !uncovered.faceUp && uncovered.pendingReveal == null &&
+            m.tableau.Contains(oldPile);
 
-        if (log && m != null)
+        if (log)
             m.logMove(this, uncoversFaceDownCard, pile);
 
         foreach (CardInfo c in run)
         {
-            if (oldPile != null)
-                oldPile.cards.Remove(c);
-
+            oldPile.cards.Remove(c);
             c.parentHand = pile;
             c.transform.SetParent(pile.transform, true);
             pile.cards.Add(c);
         }
 
-        if (oldPile != null)
-            oldPile.relinkCards();
-
+        // The run's places in pile count from here (a card being dragged is dropped at its new one).
         pile.relinkCards();
 
         if (uncoversFaceDownCard && reveal)
@@ -219,15 +176,13 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
         startMove(run);
 
-        if (oldPile != null)
-            oldPile.updateCardPositions();
-
+        oldPile.updateCardPositions();
         pile.updateCardPositions();
 
-        if (log && m != null)
+        if (log)
         {
             AUDIO.AudioManager.PlayDeal();
-            m.lastMoveReinforce = oldPile != null && oldPile == m.reinforcements;
+            m.lastMoveReinforce = oldPile == m.reinforcements;
             m.checkForGameComplete();
         }
     }
@@ -239,7 +194,7 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     {
         List<CardInfo> run = new List<CardInfo>();
 
-        for (CardInfo c = this; c != null && !run.Contains(c); c = c.attachedCard)
+        for (CardInfo c = this; c != null; c = c.attachedCard)
         {
             run.Add(c);
         }
@@ -249,14 +204,9 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     void startMove(List<CardInfo> run)
     {
-        int[] tokens = new int[run.Count];
-
-        for (int i = 0; i < run.Count; i++)
+        foreach (CardInfo c in run)
         {
-            CardInfo c = run[i];
-            c.moveToken++;
-            tokens[i] = c.moveToken;
-            c.pendingMove = true;
+            c.pendingRun = run;
             c.moveLock = true;
 
             if (c.dragging)
@@ -265,26 +215,26 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
         if (gameObject.activeInHierarchy)
         {
-            StartCoroutine(moveAfterFrame(run, tokens));
+            StartCoroutine(moveAfterFrame(run));
         }
         else
         {
             moveDelay = 0;
-            releaseRun(run, tokens, 0);
+            releaseRun(run, 0);
         }
     }
 
-    IEnumerator moveAfterFrame(List<CardInfo> run, int[] tokens)
+    IEnumerator moveAfterFrame(List<CardInfo> run)
     {
         yield return null;
 
         float delay = moveDelay;
         moveDelay = 0;
 
-        releaseRun(run, tokens, delay);
+        releaseRun(run, delay);
     }
 
-    void releaseRun(List<CardInfo> run, int[] tokens, float delay)
+    void releaseRun(List<CardInfo> run, float delay)
     {
         List<HandManager> piles = new List<HandManager>();
 
@@ -292,16 +242,14 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         {
             CardInfo c = run[i];
 
-            if (c == null || c.moveToken != tokens[i])
+            if (c.pendingRun != run)
                 continue;
 
-            c.pendingMove = false;
+            c.pendingRun = null;
             c.pendingDelay = delay + 0.02f * i;
 
-            if (c.parentHand != null && !piles.Contains(c.parentHand))
+            if (!piles.Contains(c.parentHand))
                 piles.Add(c.parentHand);
-            else if (c.parentHand == null)
-                c.moveLock = false;
         }
 
         foreach (HandManager pile in piles)
@@ -311,37 +259,37 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     }
 
     /// <summary>
+    /// A card waiting for its move, dragged or showing a hint stays where it is.
+    /// </summary>
+    bool held
+    {
+        get { return pendingRun != null || dragging || sampling; }
+    }
+
+    /// <summary>
     /// Called by the pile's layout: the card goes to local (in its pile), tweened when it is
     /// elsewhere.
     /// </summary>
     public void placeAt(Vector3 local)
     {
-        targetLocal = local;
-
-        if (pendingMove || dragging || sampling)
+        if (held)
             return;
 
         float delay = pendingDelay;
         pendingDelay = 0;
 
-        Vector3 cur = transform.localPosition;
+        LeanTween.cancel(gameObject);
 
-        if (!gameObject.activeInHierarchy || (delay <= 0 && (cur - local).sqrMagnitude < 0.000001f))
+        if (!gameObject.activeInHierarchy || (delay <= 0 && (transform.localPosition - local).sqrMagnitude < 0.000001f))
         {
-            if (gameObject.activeInHierarchy)
-                LeanTween.cancel(gameObject);
-
             transform.localPosition = local;
-            moveLock = false;
-            updateArtLayers(0);
+            finishMove();
             return;
         }
 
-        LeanTween.cancel(gameObject);
-        transform.localPosition = cur.MoveZTo(local.z);
+        transform.localPosition = transform.localPosition.MoveZTo(local.z);
 
         moveLock = true;
-        moveEndTime = Time.time + delay + moveTime;
         updateArtLayers(500);
 
         LeanTween.moveLocalX(gameObject, local.x, moveTime).setDelay(delay).setEase(LeanTweenType.easeOutCubic);
@@ -350,22 +298,11 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     void finishMove()
     {
-        if (pendingMove || dragging || sampling)
+        if (held)
             return;
 
-        transform.localPosition = targetLocal;
         moveLock = false;
         updateArtLayers(0);
-    }
-
-    void Update()
-    {
-        // A move whose tween never reported back still ends, shortly after its time.
-        if (moveLock && !pendingMove && !dragging && !sampling && Time.time > moveEndTime + 0.5f)
-        {
-            LeanTween.cancel(gameObject);
-            finishMove();
-        }
     }
 
     //////////////////////////// face ////////////////////////////
@@ -375,41 +312,23 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     /// </summary>
     public void reveal(float delay = 0, bool playSound = false)
     {
-        revealToken++;
-
         if (delay <= 0 || !gameObject.activeInHierarchy)
         {
-            turnUp(playSound);
+            turn(true, playSound);
             return;
         }
 
-        revealPending = true;
-        StartCoroutine(revealAfter(delay, playSound, revealToken));
+        object ticket = new object();
+        pendingReveal = ticket;
+        StartCoroutine(revealAfter(delay, playSound, ticket));
     }
 
-    IEnumerator revealAfter(float delay, bool playSound, int token)
+    IEnumerator revealAfter(float delay, bool playSound, object ticket)
     {
         yield return new WaitForSeconds(delay);
 
-        if (token == revealToken)
-            turnUp(playSound);
-    }
-
-    void turnUp(bool playSound)
-    {
-        revealPending = false;
-
-        bool changed = !faceUp;
-
-        faceUp = true;
-        dropShadowActive = true;
-        setupCardArt();
-
-        if (changed && playSound)
-            AUDIO.AudioManager.PlayDeal();
-
-        if (changed && parentHand != null)
-            parentHand.updateCardPositions();
+        if (ticket == pendingReveal)
+            turn(true, playSound);
     }
 
     /// <summary>
@@ -417,17 +336,26 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     /// </summary>
     public void hide()
     {
-        revealToken++;
-        revealPending = false;
+        turn(false, false);
+    }
 
-        bool changed = faceUp;
+    void turn(bool up, bool playSound)
+    {
+        pendingReveal = null;
 
-        faceUp = false;
-        dropShadowActive = false;
+        bool changed = faceUp != up;
+
+        faceUp = up;
+        dropShadowActive = up;
         setupCardArt();
 
-        if (changed && parentHand != null)
-            parentHand.updateCardPositions();
+        if (!changed)
+            return;
+
+        if (playSound)
+            AUDIO.AudioManager.PlayDeal();
+
+        parentHand.updateCardPositions();
     }
 
     /// <summary>
@@ -445,76 +373,31 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     /// </summary>
     public void setupCardArt()
     {
-        UpDownManager m = manager();
+        ColorPalette palettes = gameManager.palettes;
+        Color suitColor = palettes.palettes[palettes.curPalette].suits[suit];
 
-        Color suitColor = Color.black;
-        bool hasColor = false;
-        Color backColor = Color.white;
-        bool hasBack = false;
-
-        if (m != null && m.palettes != null)
+        if (!valueScaleSaved)
         {
-            ColorPalette p = m.palettes;
-
-            if (p.palettes != null && p.palettes.Count > 0)
-            {
-                ColorPalette.Palette palette = p.palettes[Mathf.Clamp(p.curPalette, 0, p.palettes.Count - 1)];
-
-                if (palette.suits != null && palette.suits.Length > 0)
-                {
-                    suitColor = palette.suits[Mathf.Clamp(suit, 0, palette.suits.Length - 1)];
-                    hasColor = true;
-                }
-            }
-
-            if (p.backColors != null && p.backColors.Length > 0)
-            {
-                backColor = p.backColor;
-                hasBack = true;
-            }
+            valueScale = valueText.transform.localScale;
+            valueScaleSaved = true;
         }
 
-        if (valueText != null)
-        {
-            valueText.text = valueLabel(value);
+        valueText.text = valueLabel(value);
+        valueText.color = suitColor;
+        valueText.transform.localScale = gameManager.bigNumbers ? valueScale * 1.4f : valueScale;
+        valueText.gameObject.SetActive(faceUp);
 
-            if (hasColor)
-                valueText.color = suitColor;
+        // Suits 0-4 are the glyphs 'C' to 'G' of the suit font (as in options).
+        suitText.text = Convert.ToChar(67 + suit) + string.Empty;
+        suitText.color = suitColor;
+        suitText.gameObject.SetActive(faceUp);
 
-            if (!valueScaleSaved)
-            {
-                valueScale = valueText.transform.localScale;
-                valueScaleSaved = true;
-            }
+        face.gameObject.SetActive(faceUp);
 
-            valueText.transform.localScale = m != null && m.bigNumbers ? valueScale * 1.4f : valueScale;
-            valueText.gameObject.SetActive(faceUp);
-        }
+        back.color = palettes.backColors[palettes.curBackPalette];
+        back.gameObject.SetActive(!faceUp);
 
-        if (suitText != null)
-        {
-            // Suits 0-4 are the glyphs 'C' to 'G' of the suit font (as in options).
-            suitText.text = Convert.ToChar(67 + Mathf.Clamp(suit, 0, 4)) + string.Empty;
-
-            if (hasColor)
-                suitText.color = suitColor;
-
-            suitText.gameObject.SetActive(faceUp);
-        }
-
-        if (face != null)
-            face.gameObject.SetActive(faceUp);
-
-        if (back != null)
-        {
-            if (hasBack)
-                back.color = backColor;
-
-            back.gameObject.SetActive(!faceUp);
-        }
-
-        if (dropShadow != null)
-            dropShadow.SetActive(dropShadowActive);
+        dropShadow.SetActive(dropShadowActive);
     }
 
     static string valueLabel(int v)
@@ -539,25 +422,11 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     {
         int b = order + orderInHand * 4;
 
-        if (dropShadow != null)
-        {
-            tk2dSprite shadow = dropShadow.GetComponent<tk2dSprite>();
-
-            if (shadow != null)
-                shadow.SortingOrder = b;
-        }
-
-        if (back != null)
-            back.SortingOrder = b + 1;
-
-        if (face != null)
-            face.SortingOrder = b + 1;
-
-        if (valueText != null)
-            valueText.sortingOrder = b + 2;
-
-        if (suitText != null)
-            suitText.sortingOrder = b + 2;
+        dropShadow.GetComponent<tk2dSprite>().SortingOrder = b;
+        back.SortingOrder = b + 1;
+        face.SortingOrder = b + 1;
+        valueText.sortingOrder = b + 2;
+        suitText.sortingOrder = b + 2;
     }
 
     //////////////////////////// runs ////////////////////////////
@@ -573,11 +442,7 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         if (!faceUp)
             return false;
 
-        CardInfo below = this;
-        CardInfo c = attachedCard;
-        int guard = 0;
-
-        while (c != null && guard++ < 200)
+        for (CardInfo below = this, c = attachedCard; c != null; below = c, c = c.attachedCard)
         {
             if (!c.faceUp || c.suit != below.suit)
                 return false;
@@ -586,9 +451,6 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
             if (strict ? diff != 1 : Mathf.Abs(diff) != 1)
                 return false;
-
-            below = c;
-            c = c.attachedCard;
         }
 
         return true;
@@ -604,9 +466,9 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     {
         cancelSampleMove();
 
-        if (pile == null || !gameObject.activeInHierarchy)
+        if (!gameObject.activeInHierarchy)
         {
-            leadOnToNextHint();
+            gameManager.nextHint();
             return;
         }
 
@@ -620,28 +482,15 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
             c.updateArtLayers(800);
         }
 
-        Vector3 target = pile.transform.TransformPoint(pile.getCardPosition(pile.cards.Count));
-        Vector3 delta = target - transform.position;
+        Vector3 delta = pile.transform.TransformPoint(pile.getCardPosition(pile.cards.Count)) - transform.position;
         delta.z = 0;
 
-        sampleToken++;
-        StartCoroutine(sampleRoutine(delta, sampleToken));
-    }
-
-    IEnumerator sampleRoutine(Vector3 delta, int token)
-    {
-        float t = 0;
         const float outTime = 0.45f;
         const float holdTime = 0.25f;
         const float backTime = 0.35f;
 
-        while (t < outTime + holdTime + backTime)
+        StartCoroutine(showHint(outTime + holdTime + backTime, t =>
         {
-            if (token != sampleToken)
-                yield break;
-
-            t += Time.deltaTime;
-
             float k;
 
             if (t < outTime)
@@ -649,84 +498,13 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
             else if (t < outTime + holdTime)
                 k = 1;
             else
-                k = 1 - easeOut(Mathf.Clamp01((t - outTime - holdTime) / backTime));
+                k = 1 - easeOut((t - outTime - holdTime) / backTime);
 
             for (int i = 0; i < sampleRun.Count; i++)
             {
-                if (sampleRun[i] != null)
-                    sampleRun[i].transform.position = sampleStarts[i] + delta * k;
+                sampleRun[i].transform.position = sampleStarts[i] + delta * k;
             }
-
-            yield return null;
-        }
-
-        if (token != sampleToken)
-            yield break;
-
-        endSample();
-
-        if (parentHand != null)
-            parentHand.updateCardPositions();
-
-        leadOnToNextHint();
-    }
-
-    static float easeOut(float x)
-    {
-        x = Mathf.Clamp01(x);
-        return 1 - (1 - x) * (1 - x) * (1 - x);
-    }
-
-    void endSample()
-    {
-        if (sampleRun != null)
-        {
-            for (int i = 0; i < sampleRun.Count; i++)
-            {
-                CardInfo c = sampleRun[i];
-
-                if (c == null)
-                    continue;
-
-                c.transform.position = sampleStarts[i];
-                c.sampling = false;
-                c.updateArtLayers(0);
-            }
-        }
-
-        sampleRun = null;
-        sampleStarts = null;
-        sampling = false;
-    }
-
-    void leadOnToNextHint()
-    {
-        UpDownManager m = manager();
-
-        if (m != null)
-            m.nextHint();
-    }
-
-    /// <summary>
-    /// Stops a hint this card is showing and puts the cards back.
-    /// </summary>
-    public void cancelSampleMove()
-    {
-        sampleToken++;
-
-        if (sampleRun != null)
-        {
-            endSample();
-
-            if (parentHand != null)
-                parentHand.updateCardPositions();
-        }
-
-        if (pulsing)
-        {
-            pulsing = false;
-            transform.localScale = pulseScale;
-        }
+        }));
     }
 
     /// <summary>
@@ -738,40 +516,78 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
         if (!gameObject.activeInHierarchy)
         {
-            leadOnToNextHint();
+            gameManager.nextHint();
             return;
         }
 
         pulseScale = transform.localScale;
         pulsing = true;
-        sampleToken++;
-        StartCoroutine(pulseRoutine(sampleToken));
-    }
 
-    IEnumerator pulseRoutine(int token)
-    {
-        float t = 0;
         const float pulseTime = 0.5f;
 
-        while (t < pulseTime * 2)
+        StartCoroutine(showHint(pulseTime * 2, t =>
         {
-            if (token != sampleToken)
-                yield break;
-
-            t += Time.deltaTime;
-
             float k = Mathf.Sin(Mathf.Clamp01((t % pulseTime) / pulseTime) * Mathf.PI);
             transform.localScale = pulseScale * (1 + 0.15f * k);
+        }));
+    }
+
+    /// <summary>
+    /// Plays a hint for duration, giving show the time since it began each frame; then puts the
+    /// cards back and leads on to the next hint. A cancelled hint stops at once.
+    /// </summary>
+    IEnumerator showHint(float duration, Action<float> show)
+    {
+        int token = sampleToken;
+
+        for (float t = 0; t < duration; )
+        {
+            t += Time.deltaTime;
+            show(t);
 
             yield return null;
+
+            if (token != sampleToken)
+                yield break;
         }
 
-        if (token != sampleToken)
-            yield break;
+        cancelSampleMove();
+        gameManager.nextHint();
+    }
 
-        pulsing = false;
-        transform.localScale = pulseScale;
-        leadOnToNextHint();
+    static float easeOut(float x)
+    {
+        x = Mathf.Clamp01(x);
+        return 1 - (1 - x) * (1 - x) * (1 - x);
+    }
+
+    /// <summary>
+    /// Stops a hint this card is showing and puts the cards back.
+    /// </summary>
+    public void cancelSampleMove()
+    {
+        sampleToken++;
+
+        if (sampleRun != null)
+        {
+            for (int i = 0; i < sampleRun.Count; i++)
+            {
+                CardInfo c = sampleRun[i];
+
+                c.transform.position = sampleStarts[i];
+                c.sampling = false;
+                c.updateArtLayers(0);
+            }
+
+            sampleRun = null;
+            parentHand.updateCardPositions();
+        }
+
+        if (pulsing)
+        {
+            pulsing = false;
+            transform.localScale = pulseScale;
+        }
     }
 
     //////////////////////////// game complete ////////////////////////////
@@ -796,36 +612,22 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     {
         UpDownManager m = gameManager;
 
-        if (m == null || parentHand == null)
-            return false;
-
         if (!m.dealCompelte || m.gameComplete || moveLock || sampling)
             return false;
 
         // Outside the columns and the reinforcements the cards lie (almost) exactly on each
         // other: only the top one can be touched.
-        if (parentHand != m.reinforcements && (m.tableau == null || !m.tableau.Contains(parentHand)) &&
-            parentHand.cards.Count > 0 && parentHand.cards[parentHand.cards.Count - 1] != this)
-            return false;
-
-        return true;
-    }
-
-    public void OnPointerDown(PointerEventData eventData)
-    {
-        dragged = false;
-    }
-
-    public void OnPointerUp(PointerEventData eventData)
-    {
+        return parentHand == m.reinforcements || m.tableau.Contains(parentHand) ||
+            parentHand.cards[parentHand.cards.Count - 1] == this;
     }
 
     /// <summary>
-    /// A tap on a face-up card whose run may move, or on any reinforcements card.
+    /// A tap on a face-up card whose run may move, or on any reinforcements card. (A drag ends
+    /// without a tap.)
     /// </summary>
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (dragged || !canTakeInput())
+        if (!canTakeInput())
             return;
 
         if (parentHand == gameManager.reinforcements)
@@ -836,26 +638,18 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
             return;
         }
 
-        if (parentHand == gameManager.dealPile)
-            return;
-
-        if (faceUp && checkDragLegal(false))
+        if (parentHand != gameManager.dealPile && checkDragLegal(false))
             gameManager.clickedCard(this);
     }
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        dragged = true;
-
-        if (!canTakeInput() || !faceUp || !checkDragLegal(false))
+        if (!canTakeInput() || !checkDragLegal(false))
             return;
 
         UpDownManager m = gameManager;
 
-        if (parentHand == m.reinforcements || parentHand == m.dealPile || m.gettingHints || (m.paused && m.pauseMenu != null && m.pauseMenu.activeSelf))
-            return;
-
-        if (Camera.main == null)
+        if (parentHand == m.reinforcements || parentHand == m.dealPile || m.gettingHints || (m.paused && m.pauseMenu.activeSelf))
             return;
 
         dragRun = getRun();
@@ -866,12 +660,9 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
                 return;
         }
 
-        dragging = true;
-        yDragDist = 0;
         dragStartScreenY = eventData.position.y;
 
-        Vector3 pointer = pointerWorld(eventData);
-        grabOffset = transform.position - pointer;
+        grabOffset = transform.position - pointerWorld(eventData);
         grabOffset.z = 0;
 
         foreach (CardInfo c in dragRun)
@@ -884,28 +675,22 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!dragging || dragRun == null)
+        if (!dragging)
             return;
 
-        Vector3 pointer = pointerWorld(eventData);
-        Vector3 p = pointer + grabOffset;
+        Vector3 p = pointerWorld(eventData) + grabOffset;
         p.z = transform.position.z;
         transform.position = p;
 
-        yDragDist = dragStartScreenY - eventData.position.y;
-
         // The cards lying on it follow, spaced as in the pile.
-        if (parentHand != null)
+        Vector3 headSlot = parentHand.getCardPosition(orderInHand);
+
+        for (int i = 1; i < dragRun.Count; i++)
         {
-            Vector3 headSlot = parentHand.getCardPosition(orderInHand);
+            CardInfo c = dragRun[i];
 
-            for (int i = 1; i < dragRun.Count; i++)
-            {
-                CardInfo c = dragRun[i];
-
-                if (c != null && c.parentHand == parentHand)
-                    c.transform.localPosition = transform.localPosition + (parentHand.getCardPosition(c.orderInHand) - headSlot);
-            }
+            if (c.parentHand == parentHand)
+                c.transform.localPosition = transform.localPosition + (parentHand.getCardPosition(c.orderInHand) - headSlot);
         }
     }
 
@@ -928,7 +713,7 @@ public class CardInfo : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         // The manager moves the card when the drop is legal; otherwise it goes back to its place.
         gameManager.updateCardParent(this);
 
-        if (parentHand == before && before != null)
+        if (parentHand == before)
             before.updateCardPositions();
     }
 

@@ -12,15 +12,13 @@ public class ColorPalette : MonoBehaviour
     [Serializable]
     public class Palette
     {
-        public string name;
         /// <summary>
         /// One colour per suit; single-suit games pick any of the 5.
         /// </summary>
         public Color[] suits;
 
-        public Palette(string name, params Color[] suits)
+        public Palette(params Color[] suits)
         {
-            this.name = name;
             this.suits = suits;
         }
     }
@@ -38,27 +36,22 @@ public class ColorPalette : MonoBehaviour
 
     void Awake()
     {
-        if (palettes == null || palettes.Count == 0)
+        // Classic, pastel and bold.
+        palettes = new List<Palette>
         {
-            palettes = new List<Palette>
-            {
-                new Palette("classic", new Color(0.13f, 0.13f, 0.16f), new Color(0.84f, 0.16f, 0.2f), new Color(0.16f, 0.55f, 0.3f), new Color(0.18f, 0.36f, 0.78f), new Color(0.58f, 0.21f, 0.45f)),
-                new Palette("pastel", new Color(0.36f, 0.4f, 0.5f), new Color(0.93f, 0.5f, 0.55f), new Color(0.45f, 0.75f, 0.6f), new Color(0.5f, 0.65f, 0.9f), new Color(0.78f, 0.6f, 0.86f)),
-                new Palette("bold", new Color(0f, 0f, 0f), new Color(1f, 0f, 0.1f), new Color(0f, 0.65f, 0.2f), new Color(0f, 0.35f, 1f), new Color(1f, 0.55f, 0f)),
-            };
-        }
+            new Palette(new Color(0.13f, 0.13f, 0.16f), new Color(0.84f, 0.16f, 0.2f), new Color(0.16f, 0.55f, 0.3f), new Color(0.18f, 0.36f, 0.78f), new Color(0.58f, 0.21f, 0.45f)),
+            new Palette(new Color(0.36f, 0.4f, 0.5f), new Color(0.93f, 0.5f, 0.55f), new Color(0.45f, 0.75f, 0.6f), new Color(0.5f, 0.65f, 0.9f), new Color(0.78f, 0.6f, 0.86f)),
+            new Palette(new Color(0f, 0f, 0f), new Color(1f, 0f, 0.1f), new Color(0f, 0.65f, 0.2f), new Color(0f, 0.35f, 1f), new Color(1f, 0.55f, 0f)),
+        };
 
-        if (backColors == null || backColors.Length == 0)
+        backColors = new Color[]
         {
-            backColors = new Color[]
-            {
-                new Color(0.58f, 0.21f, 0.45f),
-                new Color(0.18f, 0.36f, 0.78f),
-                new Color(0.84f, 0.16f, 0.2f),
-                new Color(0.16f, 0.55f, 0.3f),
-                new Color(0.2f, 0.2f, 0.22f),
-            };
-        }
+            new Color(0.58f, 0.21f, 0.45f),
+            new Color(0.18f, 0.36f, 0.78f),
+            new Color(0.84f, 0.16f, 0.2f),
+            new Color(0.16f, 0.55f, 0.3f),
+            new Color(0.2f, 0.2f, 0.22f),
+        };
 
         curPalette = ObscuredPrefs.GetInt("colorPalette", 0);
 
@@ -97,31 +90,11 @@ public class ColorPalette : MonoBehaviour
         refreshCards();
     }
 
-    /// <summary>
-    /// The current card back colour.
-    /// </summary>
-    public Color backColor
-    {
-        get
-        {
-            if (backColors == null || backColors.Length == 0)
-                return Color.white;
-
-            return backColors[Mathf.Clamp(curBackPalette, 0, backColors.Length - 1)];
-        }
-    }
-
     void refreshCards()
     {
-        UpDownManager m = manager != null ? manager : UpDownManager.Instance;
-
-        if (m == null || m.allCards == null)
-            return;
-
-        foreach (CardInfo card in m.allCards)
+        foreach (CardInfo card in manager.allCards)
         {
-            if (card != null)
-                card.setupCardArt();
+            card.setupCardArt();
         }
     }
 }

@@ -53,16 +53,13 @@ public class Deck
     /// <summary>
     /// nSetsInDeck sets of 13 cards; set s is in suit s % numSuits. Shuffled with
     /// UnityEngine.Random, so the seed set before this call decides the deal. The tutorial deal
-    /// is a fixed order.
+    /// (4 sets) is a fixed order.
     /// </summary>
     public void setupNewDeck(int numSuits, int nSetsInDeck, bool tutorial)
     {
         cards.Clear();
 
-        if (numSuits < 1)
-            numSuits = 1;
-
-        if (tutorial && nSetsInDeck * 13 == tutorialOrder.Length)
+        if (tutorial)
         {
             foreach (int v in tutorialOrder)
             {
@@ -80,9 +77,6 @@ public class Deck
             }
         }
 
-        if (tutorial)
-            return;
-
         // Fisher-Yates.
         for (int i = cards.Count - 1; i > 0; i--)
         {
@@ -98,12 +92,6 @@ public class Deck
     /// </summary>
     public CardValues pop()
     {
-        if (cards.Count == 0)
-        {
-            Debug.LogError("Deck.pop: the deck is empty");
-            return new CardValues(0, 1);
-        }
-
         CardValues c = cards[0];
         cards.RemoveAt(0);
         return c;

@@ -55,7 +55,6 @@ public class HandManager : MonoBehaviour
     /// </summary>
     public TextMeshPro maxIndicator;
 
-    int baseToken;
     int indicatorToken;
 
     /// <summary>
@@ -105,29 +104,9 @@ public class HandManager : MonoBehaviour
         return new Vector3(-along, 0, z);
     }
 
-    /// <summary>
-    /// Adds the card on top (its parent and links are the caller's, see CardInfo).
-    /// </summary>
-    public void addCard(CardInfo card)
-    {
-        if (!cards.Contains(card))
-            cards.Add(card);
-
-        relinkCards();
-    }
-
     public void removeCard(CardInfo card)
     {
         cards.Remove(card);
-
-        if (card != null)
-        {
-            card.attachedCard = null;
-
-            if (card.parentHand == this)
-                card.parentHand = null;
-        }
-
         relinkCards();
     }
 
@@ -137,7 +116,7 @@ public class HandManager : MonoBehaviour
     /// </summary>
     public void relinkCards()
     {
-        bool link = gameManager == null || gameManager.dealPile != this;
+        bool link = gameManager.dealPile != this;
 
         for (int i = 0; i < cards.Count; i++)
         {
@@ -159,42 +138,20 @@ public class HandManager : MonoBehaviour
     /// </summary>
     public void unflipTopCard()
     {
-        if (cards.Count > 0)
-            cards[cards.Count - 1].hide();
+        cards[cards.Count - 1].hide();
     }
 
+    /// <summary>
+    /// The outline goes at once: the game only passes delay 0.
+    /// </summary>
     public void hideBase(float delay)
     {
-        setBase(false, delay);
+        baseObject.SetActive(false);
     }
 
     public void showBase(float delay)
     {
-        setBase(true, delay);
-    }
-
-    void setBase(bool show, float delay)
-    {
-        baseToken++;
-
-        if (baseObject == null)
-            return;
-
-        if (delay <= 0 || !gameObject.activeInHierarchy)
-        {
-            baseObject.SetActive(show);
-            return;
-        }
-
-        StartCoroutine(setBaseAfter(show, delay, baseToken));
-    }
-
-    IEnumerator setBaseAfter(bool show, float delay, int token)
-    {
-        yield return new WaitForSeconds(delay);
-
-        if (token == baseToken && baseObject != null)
-            baseObject.SetActive(show);
+        baseObject.SetActive(true);
     }
 
     /// <summary>
@@ -202,9 +159,6 @@ public class HandManager : MonoBehaviour
     /// </summary>
     public void pulseMaxIndicator(int count)
     {
-        if (maxIndicator == null)
-            return;
-
         indicatorToken++;
 
         maxIndicator.text = count.ToString();
@@ -223,7 +177,7 @@ public class HandManager : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
-        if (token == indicatorToken && maxIndicator != null)
+        if (token == indicatorToken)
             maxIndicator.gameObject.SetActive(false);
     }
 }

@@ -21,10 +21,7 @@ public static class MileraExtensions
     /// </summary>
     public static int getRandomSeed()
     {
-        lock (seedSource)
-        {
-            return seedSource.Next(1, int.MaxValue);
-        }
+        return seedSource.Next(1, int.MaxValue);
     }
 
     public static Vector3 MoveXTo(this Vector3 v, float x)
@@ -62,30 +59,19 @@ public static class MileraExtensions
 
     public static T Spawn<T>(this T prefab, Transform parent, Vector3 localPosition) where T : Component
     {
-        T obj = null;
+        T obj;
         List<Component> free;
 
-        if (pool.TryGetValue(prefab, out free))
+        if (pool.TryGetValue(prefab, out free) && free.Count > 0)
         {
-            // Copies destroyed since they were recycled (a scene unload) are dropped.
-            while (free.Count > 0 && obj == null)
-            {
-                Component c = free[free.Count - 1];
-                free.RemoveAt(free.Count - 1);
-
-                if (c != null)
-                    obj = (T)c;
-            }
-        }
-
-        if (obj == null)
-        {
-            obj = UnityEngine.Object.Instantiate(prefab, parent);
-            prefabOf[obj] = prefab;
+            obj = (T)free[free.Count - 1];
+            free.RemoveAt(free.Count - 1);
+            obj.transform.SetParent(parent, false);
         }
         else
         {
-            obj.transform.SetParent(parent, false);
+            obj = UnityEngine.Object.Instantiate(prefab, parent);
+            prefabOf[obj] = prefab;
         }
 
         obj.transform.localPosition = localPosition;
@@ -102,15 +88,9 @@ public static class MileraExtensions
     /// </summary>
     public static void Recycle<T>(this T obj) where T : Component
     {
-        if (obj == null)
-            return;
-
         obj.gameObject.SetActive(false);
 
-        Component prefab;
-
-        if (!prefabOf.TryGetValue(obj, out prefab) || prefab == null)
-            return;
+        Component prefab = prefabOf[obj];
 
         if (prefab.transform.parent != null)
             obj.transform.SetParent(prefab.transform.parent, false);
@@ -123,7 +103,6 @@ public static class MileraExtensions
             pool[prefab] = free;
         }
 
-        if (!free.Contains(obj))
-            free.Add(obj);
+        free.Add(obj);
     }
 }

@@ -22,7 +22,6 @@ public class XPlayerPrefs {
 
     public XPlayerPrefs(string fileName) {
         path = Path.Combine(Application.persistentDataPath, fileName);
-        data = null;
         if (File.Exists(path)) {
             try {
                 data = JsonSerializer.Deserialize<Data>(File.ReadAllText(path), jsonOptions);

@@ -40,21 +40,14 @@ public class waitingAnimator : MonoBehaviour
         }
     }
 
+    // stopAnimation cancels the tween, so these only run while playing.
     void grow()
     {
-        if (!playing)
-        {
-            return;
-        }
         LeanTween.scale(gameObject, restScale * pulseScale, halfPeriod).setEase(LeanTweenType.easeInOutCubic).setOnComplete(shrink);
     }
 
     void shrink()
     {
-        if (!playing)
-        {
-            return;
-        }
         LeanTween.scale(gameObject, restScale, halfPeriod).setEase(LeanTweenType.easeInOutCubic).setOnComplete(grow);
     }
 }

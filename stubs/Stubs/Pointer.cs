@@ -26,11 +26,7 @@ namespace Stubs
 
             if (press != null) Execute<IPointerUpHandler>(press, e, (h, d) => h.OnPointerUp(d));
             if (clickTarget != null && clickTarget == press)
-            {
-                e.clickCount = 1;
-                e.clickTime = Time.time;
                 Execute<IPointerClickHandler>(clickTarget, e, (h, d) => h.OnPointerClick(d));
-            }
             SendExit(go, e);
             return true;
         }
@@ -49,29 +45,23 @@ namespace Stubs
             GameObject dragTarget = e.pointerDrag;
 
             // The drag begins where the pointer went down, so the object follows the whole way to the target.
-            e.dragging = true;
             if (dragTarget != null && Usable(dragTarget))
             {
                 Execute<IBeginDragHandler>(dragTarget, e, (h, d) => h.OnBeginDrag(d));
             }
-            Vector2 previous = start;
             for (int i = 1; i <= DragSteps; i++)
             {
                 if (i > 1) Loop.Step();
                 Vector2 position = Vector2.LerpUnclamped(start, end, i / (float)DragSteps);
                 e.position = position;
-                e.delta = position - previous;
-                previous = position;
                 if (dragTarget == null || !Usable(dragTarget)) continue;
                 Execute<IDragHandler>(dragTarget, e, (h, d) => h.OnDrag(d));
             }
 
-            e.delta = Vector2.zero;
             if (dragTarget != null && Usable(dragTarget))
             {
                 Execute<IEndDragHandler>(dragTarget, e, (h, d) => h.OnEndDrag(d));
             }
-            e.dragging = false;
             if (press != null && Usable(press)) Execute<IPointerUpHandler>(press, e, (h, d) => h.OnPointerUp(d));
             SendExit(go, e);
             return true;
@@ -96,8 +86,6 @@ namespace Stubs
         {
             PointerEventData e = new PointerEventData(EventSystem.current);
             e.position = screen;
-            e.pressPosition = screen;
-            e.delta = Vector2.zero;
             e.button = PointerEventData.InputButton.Left;
             return e;
         }
@@ -108,7 +96,6 @@ namespace Stubs
             GameObject press = GetEventHandler<IPointerDownHandler>(go);
             if (press != null) Execute<IPointerDownHandler>(press, e, (h, d) => h.OnPointerDown(d));
             else press = GetEventHandler<IPointerClickHandler>(go);
-            e.pointerPress = press;
 
             GameObject drag = GetEventHandler<IDragHandler>(go);
             e.pointerDrag = drag;
@@ -121,7 +108,6 @@ namespace Stubs
 
         private static void SendEnter(GameObject go, PointerEventData e)
         {
-            e.pointerEnter = go;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 Execute<IPointerEnterHandler>(t.gameObject, e, (h, d) => h.OnPointerEnter(d));
@@ -135,7 +121,6 @@ namespace Stubs
                 if (!Usable(t.gameObject)) break;
                 Execute<IPointerExitHandler>(t.gameObject, e, (h, d) => h.OnPointerExit(d));
             }
-            e.pointerEnter = null;
         }
 
         private static bool Usable(GameObject go)

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems event data (engine, not rebuilt): BaseEventData, PointerEventData
-// (screen-pixel position, delta, pressPosition, button, dragging), filled in by Stubs.Pointer.
+// (screen-pixel position, button, drag target), filled in by Stubs.Pointer.
 
 namespace UnityEngine.EventSystems
 {
@@ -23,14 +23,7 @@ namespace UnityEngine.EventSystems
         }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
-        public bool dragging { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
-        public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public GameObject pointerEnter { get; set; }
     }
 }
