@@ -21,12 +21,6 @@ namespace UnityEngine
     {
         [SerializeField]
         private float m_Alpha = 1f;
-        [SerializeField]
-        private bool m_Interactable = true;
-        [SerializeField]
-        private bool m_BlocksRaycasts = true;
-        [SerializeField]
-        private bool m_IgnoreParentGroups = false;
 
         public float alpha
         {
@@ -34,25 +28,11 @@ namespace UnityEngine
             set { m_Alpha = Mathf.Clamp01(value); }
         }
 
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
+        public bool interactable { get; set; } = true;
 
-        public bool blocksRaycasts
-        {
-            get { return m_BlocksRaycasts; }
-            set { m_BlocksRaycasts = value; }
-        }
+        public bool blocksRaycasts { get; set; } = true;
 
-        public bool ignoreParentGroups
-        {
-            get { return m_IgnoreParentGroups; }
-            set { m_IgnoreParentGroups = value; }
-        }
-
-        // True when no enabled CanvasGroup on t or above it (up to one that ignores its parents) turns the flag off.
+        // True when no enabled CanvasGroup on t or above it turns the flag off.
         internal static bool Allows(Transform t, bool forClicks)
         {
             for (; t != null; t = t.parent)
@@ -62,7 +42,6 @@ namespace UnityEngine
                     if (!g.enabled) continue;
                     if (!g.blocksRaycasts) return false;
                     if (forClicks && !g.interactable) return false;
-                    if (g.ignoreParentGroups) return true;
                 }
             }
             return true;
@@ -78,23 +57,11 @@ namespace UnityEngine.UI
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
 
         [SerializeField]
-        protected ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
-        [SerializeField]
-        protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
-        [SerializeField]
         protected float m_MatchWidthOrHeight = 0f;
 
-        public ScaleMode uiScaleMode
-        {
-            get { return m_UiScaleMode; }
-            set { m_UiScaleMode = value; }
-        }
+        public ScaleMode uiScaleMode { get; set; } = ScaleMode.ConstantPixelSize;
 
-        public Vector2 referenceResolution
-        {
-            get { return m_ReferenceResolution; }
-            set { m_ReferenceResolution = value; }
-        }
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
 
         public float matchWidthOrHeight
         {

@@ -28,31 +28,13 @@ namespace UnityEngine.UI
         public enum Constraint { Flexible = 0, FixedColumnCount = 1 }
 
         [SerializeField]
-        protected Vector2 m_CellSize = new Vector2(100, 100);
-        [SerializeField]
-        protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField]
-        protected Constraint m_Constraint = Constraint.Flexible;
-        [SerializeField]
         protected int m_ConstraintCount = 2;
 
-        public Vector2 cellSize
-        {
-            get { return m_CellSize; }
-            set { m_CellSize = value; }
-        }
+        public Vector2 cellSize { get; set; } = new Vector2(100, 100);
 
-        public Vector2 spacing
-        {
-            get { return m_Spacing; }
-            set { m_Spacing = value; }
-        }
+        public Vector2 spacing { get; set; }
 
-        public Constraint constraint
-        {
-            get { return m_Constraint; }
-            set { m_Constraint = value; }
-        }
+        public Constraint constraint { get; set; } = Constraint.Flexible;
 
         public int constraintCount
         {
@@ -73,14 +55,14 @@ namespace UnityEngine.UI
 
             Rect area = rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
             int columns;
-            if (m_Constraint == Constraint.FixedColumnCount)
+            if (constraint == Constraint.FixedColumnCount)
             {
                 columns = m_ConstraintCount;
             }
             else
             {
-                float step = m_CellSize.x + m_Spacing.x;
-                columns = step > 0 ? Mathf.FloorToInt((area.width + m_Spacing.x + 0.001f) / step) : 1;
+                float step = cellSize.x + spacing.x;
+                columns = step > 0 ? Mathf.FloorToInt((area.width + spacing.x + 0.001f) / step) : 1;
             }
             columns = Mathf.Max(1, columns);
 
@@ -95,11 +77,11 @@ namespace UnityEngine.UI
                 {
                     childRect.anchorMin = new Vector2(0f, 1f);
                     childRect.anchorMax = new Vector2(0f, 1f);
-                    childRect.sizeDelta = m_CellSize;
+                    childRect.sizeDelta = cellSize;
                     pivot = childRect.pivot;
                 }
-                float x = area.xMin + column * (m_CellSize.x + m_Spacing.x) + m_CellSize.x * pivot.x;
-                float y = area.yMax - row * (m_CellSize.y + m_Spacing.y) - m_CellSize.y * (1f - pivot.y);
+                float x = area.xMin + column * (cellSize.x + spacing.x) + cellSize.x * pivot.x;
+                float y = area.yMax - row * (cellSize.y + spacing.y) - cellSize.y * (1f - pivot.y);
                 child.localPosition = new Vector3(x, y, child.localPosition.z);
             }
         }
