@@ -273,8 +273,8 @@ namespace Stubs
             CallCached(b, "OnDisable");
         }
 
-        // go has just become inactive in the hierarchy: OnDisable, and its coroutines stop.
-        internal static void DeactivateTree(GameObject go)
+        // OnDisable for go's live behaviours, and their coroutines stop.
+        private static void DisableComponents(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
             {
@@ -284,6 +284,12 @@ namespace Stubs
                 MonoBehaviour mb = b as MonoBehaviour;
                 if (mb != null) StopCoroutines(mb, null);
             }
+        }
+
+        // go has just become inactive in the hierarchy: OnDisable, and its coroutines stop.
+        internal static void DeactivateTree(GameObject go)
+        {
+            DisableComponents(go);
             foreach (Transform child in go.transform.m_Children.ToArray())
             {
                 if (child.m_GameObject.m_ActiveSelf && !child.m_GameObject.destroyed) DeactivateTree(child.m_GameObject);
@@ -344,17 +350,7 @@ namespace Stubs
         {
             List<GameObject> tree = new List<GameObject>();
             Collect(go, tree);
-            foreach (GameObject g in tree)
-            {
-                foreach (Component c in g.components.ToArray())
-                {
-                    Behaviour b = c as Behaviour;
-                    if (b == null || b.destroyed) continue;
-                    DisableBehaviour(b);
-                    MonoBehaviour mb = b as MonoBehaviour;
-                    if (mb != null) StopCoroutines(mb, null);
-                }
-            }
+            foreach (GameObject g in tree) DisableComponents(g);
             foreach (GameObject g in tree)
             {
                 foreach (Component c in g.components.ToArray())

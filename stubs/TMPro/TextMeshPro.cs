@@ -13,34 +13,13 @@ namespace TMPro
 
     public abstract class TMP_Text : UnityEngine.UI.Graphic
     {
-        [SerializeField]
-        protected string m_text = string.Empty;
+        public virtual string text { get; set; } = string.Empty;
 
-        [SerializeField]
-        protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-
-        public virtual string text
-        {
-            get { return m_text; }
-            set { m_text = value; }
-        }
-
-        public TextAlignmentOptions alignment
-        {
-            get { return m_textAlignment; }
-            set { m_textAlignment = value; }
-        }
+        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
     }
 
     public class TextMeshPro : TMP_Text
     {
-        [SerializeField]
-        private int m_sortingOrder;
-
-        public int sortingOrder
-        {
-            get { return m_sortingOrder; }
-            set { m_sortingOrder = value; }
-        }
+        public int sortingOrder { get; set; }
     }
 }

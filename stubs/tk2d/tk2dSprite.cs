@@ -10,23 +10,9 @@ public abstract class tk2dBaseSprite : MonoBehaviour
         UpperLeft = 6
     }
 
-    [SerializeField]
-    private Color _color = Color.white;
+    public Color color { get; set; } = Color.white;
 
-    [SerializeField]
-    private int renderLayer;
-
-    public Color color
-    {
-        get { return _color; }
-        set { _color = value; }
-    }
-
-    public int SortingOrder
-    {
-        get { return renderLayer; }
-        set { renderLayer = value; }
-    }
+    public int SortingOrder { get; set; }
 }
 
 public class tk2dSprite : tk2dBaseSprite
