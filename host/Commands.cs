@@ -6,9 +6,10 @@ using UnityEngine;
 using TMPro;
 
 /// <summary>
-/// A player's commands, one a line: look, tap NAME, drag NAME ONTO, back, wait SECONDS, pause, resume, quit.
-/// Each action is followed by half a second of frames so tweens settle. Execute returns what to print (may
-/// be empty); an unknown command or name is answered with one line and the game goes on.
+/// A player's commands, one a line: look, tap NAME, drag NAME ONTO, hold NAME SECONDS, back, wait SECONDS, pause,
+/// resume, quit. A touch goes to what is in front at NAME's place on the screen. Each action is followed by half a
+/// second of frames so tweens settle. Execute returns what to print (may be empty); an unknown command or name is
+/// answered with one line and the game goes on.
 /// </summary>
 public class Commands
 {
@@ -48,6 +49,8 @@ public class Commands
                 return Tap(rest);
             case "drag":
                 return Drag(rest);
+            case "hold":
+                return Hold(rest);
             case "back":
                 Stubs.Loop.PressBack();
                 Settle();
@@ -72,7 +75,7 @@ public class Commands
                 Quit();
                 return string.Empty;
         }
-        return "unknown command: " + verb + " (commands: look, tap NAME, drag NAME ONTO, back, wait SECONDS, pause, resume, quit)";
+        return "unknown command: " + verb + " (commands: look, tap NAME, drag NAME ONTO, hold NAME SECONDS, back, wait SECONDS, pause, resume, quit)";
     }
 
     /// <summary>Quits the app (it saves); only once.</summary>
@@ -124,9 +127,58 @@ public class Commands
         if (name.Length == 0) return "tap what?";
         GameObject target = Resolve(name, true);
         if (target == null) return "nothing called \"" + name + "\" here";
-        if (!Stubs.Pointer.Tap(target)) return "\"" + name + "\" can't be tapped now";
+        Vector2 point = Stubs.Pointer.ScreenPoint(TouchPoint(target));
+        GameObject hit = Stubs.Pointer.Hit(point);
+        if (hit == null) return Nothing(name, point);
+        Stubs.Pointer.Tap(hit, point);
         Settle();
-        return string.Empty;
+        return Reached("tap", target, hit);
+    }
+
+    /// <summary>Presses NAME, lets the frames run for SECONDS, prints NAME's text as it shows then, and lets go.</summary>
+    string Hold(string rest)
+    {
+        int space = rest.LastIndexOf(' ');
+        float seconds;
+        if (space <= 0 || !float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+            return "hold needs a name and a number of seconds";
+        string name = rest.Substring(0, space).Trim().Trim('"');
+        GameObject target = Resolve(name, true);
+        if (target == null) return "nothing called \"" + name + "\" here";
+        Vector2 point = Stubs.Pointer.ScreenPoint(TouchPoint(target));
+        GameObject hit = Stubs.Pointer.Hit(point);
+        if (hit == null) return Nothing(name, point);
+        UnityEngine.EventSystems.PointerEventData press = Stubs.Pointer.Press(hit, point);
+        Stubs.Loop.Run(seconds);
+        TMP_Text text = target.GetComponentInChildren<TMP_Text>();
+        string shown = text != null ? name + " shows: " + Scene.Shown(text.text) : string.Empty;
+        Stubs.Pointer.Release(hit, press, true);
+        Settle();
+        string reached = Reached("hold", target, hit);
+        return reached.Length > 0 ? reached + "\n" + shown : shown;
+    }
+
+    /// <summary>Where a player touches target: a card at its top strip, the part a card lying on it leaves in view.</summary>
+    static Vector3 TouchPoint(GameObject target)
+    {
+        if (target.GetComponent<CardInfo>() != null) return target.transform.position + new Vector3(0, 0.8f, 0);
+        return target.transform.position;
+    }
+
+    static string Nothing(string name, Vector2 point)
+    {
+        if (point.x < 0 || point.y < 0 || point.x > Screen.width || point.y > Screen.height) return "\"" + name + "\" is off the screen";
+        return "nothing at \"" + name + "\" takes a touch";
+    }
+
+    /// <summary>One line when the touch went to something other than target (or a part of it).</summary>
+    static string Reached(string verb, GameObject target, GameObject hit)
+    {
+        for (Transform t = hit.transform; t != null; t = t.parent)
+        {
+            if (t.gameObject == target) return string.Empty;
+        }
+        return "the " + verb + " reached " + hit.name;
     }
 
     string Drag(string rest)
@@ -164,9 +216,14 @@ public class Commands
             if (what == null || onto == null) return "can't tell what to drag onto what in \"" + rest + "\"";
         }
 
-        if (!Stubs.Pointer.Drag(what, DropPoint(onto))) return "\"" + what.name + "\" can't be dragged now";
+        // The finger keeps its hold on the card, so the card comes to lie on the drop point.
+        Vector3 grip = TouchPoint(what) - what.transform.position;
+        Vector2 start = Stubs.Pointer.ScreenPoint(TouchPoint(what));
+        GameObject hit = Stubs.Pointer.Hit(start);
+        if (hit == null) return Nothing(what.name, start);
+        Stubs.Pointer.Drag(hit, start, Stubs.Pointer.ScreenPoint(DropPoint(onto) + grip));
         Settle();
-        return string.Empty;
+        return Reached("drag", what, hit);
     }
 
     /// <summary>Where a drop onto target lands: a pile's own place (a card stands for its pile).</summary>
@@ -215,24 +272,46 @@ public class Commands
         return null;
     }
 
+    /// <summary>
+    /// A card by the name look prints: "card 5 spades", "card 5 spades#2" for the second face-up card of that name in
+    /// its pile, either after "PILE/" for that pile only. Of several piles, the one where it lies nearest the top; a
+    /// face-down card only when no face-up one has the name.
+    /// </summary>
     CardInfo FindCard(string name)
     {
+        HandManager only = null;
+        int slash = name.LastIndexOf('/');
+        if (slash > 0)
+        {
+            only = FindPile(name.Substring(0, slash).Trim());
+            if (only == null) return null;
+            name = name.Substring(slash + 1).Trim();
+        }
+        int nth;
+        int hash = name.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash).Trim();
+        else nth = 1;
+
         CardInfo best = null;
         int bestDepth = int.MaxValue;
         CardInfo anyDown = null;
         foreach (HandManager pile in Piles())
         {
-            for (int i = pile.cards.Count - 1; i >= 0; i--)
+            if (only != null && pile != only) continue;
+            int seen = 0;
+            for (int i = 0; i < pile.cards.Count; i++)
             {
                 CardInfo c = pile.cards[i];
                 if (c == null || !string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase)) continue;
-                int depth = pile.cards.Count - 1 - i;
-                if (c.faceUp && depth < bestDepth)
+                if (!c.faceUp)
+                {
+                    if (anyDown == null) anyDown = c;
+                }
+                else if (++seen == nth && pile.cards.Count - 1 - i < bestDepth)
                 {
                     best = c;
-                    bestDepth = depth;
+                    bestDepth = pile.cards.Count - 1 - i;
                 }
-                if (!c.faceUp && anyDown == null) anyDown = c;
             }
         }
         return best != null ? best : anyDown;
@@ -370,7 +449,9 @@ public class Commands
             foreach (CardInfo c in pile.cards)
             {
                 if (c == null) continue;
-                cards.Add(c.faceUp ? c.name : "##");
+                // A second face-up card of one name in the pile is "#2", and so on.
+                int same = cards.FindAll(n => n == c.name || n.StartsWith(c.name + "#")).Count;
+                cards.Add(!c.faceUp ? "##" : same > 0 ? c.name + "#" + (same + 1) : c.name);
             }
             sb.Append("pile ").Append(pile.name).Append(": ").Append(cards.Count > 0 ? string.Join(", ", cards) : "(empty)").Append('\n');
         }
@@ -422,18 +503,14 @@ public class Commands
         return false;
     }
 
-    /// <summary>Whether a tap would reach a button on t: a TWButton that is on, or an interactable UI Button.</summary>
+    /// <summary>Whether a tap would reach a button on t: a TWButton that is on, or an interactable UI Button, in front.</summary>
     static bool Tappable(Transform t)
     {
         TWButton tw = t.GetComponent<TWButton>();
-        if (tw != null && tw.enabled && !tw.disabled)
-        {
-            BoxCollider box = t.GetComponent<BoxCollider>();
-            if (box == null || box.enabled) return Stubs.Pointer.CanReceive(t.gameObject);
-        }
         UnityEngine.UI.Button b = t.GetComponent<UnityEngine.UI.Button>();
-        if (b != null && b.enabled && b.IsInteractable()) return Stubs.Pointer.CanReceive(t.gameObject);
-        return false;
+        if ((tw == null || !tw.enabled || tw.disabled) && (b == null || !b.enabled || !b.IsInteractable())) return false;
+        GameObject hit = Stubs.Pointer.Hit(Stubs.Pointer.ScreenPoint(TouchPoint(t.gameObject)));
+        return hit != null && Reached("tap", t.gameObject, hit).Length == 0;
     }
 
     /// <summary>

@@ -21,10 +21,8 @@ public class Scene
     public TutorialManager tutorial;
     public NotificationManager notifications;
     public FreeplayRewardsCard rewards;
-    public closeMessage updateNotes;
 
     public StoreKitManager store;
-    public PurchasingBlock purchasingBlock;
     public PurchaseManager purchases;
     public AllDecksPurchasedText allDecksText;
 
@@ -32,23 +30,15 @@ public class Scene
     public HeyzapAdManager heyzap;
     public ISAdHandler ironSource;
     public ServerSettingsManager serverSettings;
-    public NoodleTimer timer;
     public NoodleNewsHandler news;
-    public NoodleGPGSHandler gpgs;
     public GamecenterHandler gamecenter;
     public iCloudHandler icloud;
-    public NumberedDecksManager decksManager;
-    public NoodleBackHandler backHandler;
     public NoodleRoundedCorners roundedCorners;
-    public iPhoneXAdjust iPhoneX;
     public ColorPalette palette;
     public BGPatternBuilder background;
     public TweetAScreenshot screenshots;
-    public NoodleMoreGamesView moreGames;
 
     public NumberedDecksDisplayableItem numberedDeals;
-    public List<DealsView> dealsViews = new List<DealsView>();
-    public List<NumberedDecksScrollView> scrollViews = new List<NumberedDecksScrollView>();
 
     /// <summary>
     /// An active object by name, by the text it shows, or by a path "ancestor/child" (each part a name or a

@@ -86,6 +86,8 @@ public class CardInfo : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, 
     public void init(CardValues values, bool faceUp, UpDownManager manager)
     {
         LeanTween.cancel(gameObject);
+        // A won game's celebration leaves its cards turned.
+        transform.localEulerAngles = Vector3.zero;
 
         suit = values.suit;
         value = values.value;
@@ -593,11 +595,13 @@ public class CardInfo : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, 
     //////////////////////////// game complete ////////////////////////////
 
     /// <summary>
-    /// After delay, the card jumps and falls off the bottom of the screen, spinning.
+    /// After delay, the card jumps and falls off the bottom of the screen, spinning. It leaves
+    /// its foundation at once, so the celebration's next pick is the card beneath.
     /// </summary>
     public void doGameCompleteAnimation(float delay)
     {
         LeanTween.cancel(gameObject);
+        parentHand.removeCard(this);
 
         float side = UnityEngine.Random.Range(-3f, 3f);
 

@@ -28,6 +28,7 @@ public class closeMessage : MonoBehaviour
     void review()
     {
         Prime31.EtceteraAndroid.openReviewPageInPlayStore(false);
+        SKReviewIOS.requestReview();
     }
 
     void close()

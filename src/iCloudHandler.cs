@@ -86,6 +86,7 @@ public class iCloudHandler : MonoBehaviour {
     /// lower for moves and time. Sets mainMenuNeedsUpdate so the menu redraws.
     /// </summary>
     void loadMode (string saveCode, MemoryStream value) {
+        if (saveCode == "1ex") saveCode = "-1";
         ModeData temp = PlayerPrefsSerializer.LoadFromMemoryStream<ModeData> (value) as ModeData;
 
         int bestScore = (int) ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
@@ -124,6 +125,8 @@ public class iCloudHandler : MonoBehaviour {
     }
 
     public void saveMode (string saveCode) {
+        string cloudKey = saveCode;
+        if (saveCode == "1ex") saveCode = "-1";
 
         ModeData temp = new ModeData ();
         temp.bestScore = (int) ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
@@ -134,8 +137,8 @@ public class iCloudHandler : MonoBehaviour {
         temp.totalWins = (int) ObscuredPrefs.GetInt ("totalWins_"+saveCode, 0);
         temp.bestTime = (float) ObscuredPrefs.GetFloat ("bestTime_"+saveCode, 99999999f);
 
-        iCloudManager.Instance.setData (saveCode, PlayerPrefsSerializer.EncodeToBytes (temp));
-        Debug.Log ("saved iCloud Mode " + saveCode);
+        iCloudManager.Instance.setData (cloudKey, PlayerPrefsSerializer.EncodeToBytes (temp));
+        Debug.Log ("saved iCloud Mode " + cloudKey);
 
     }
 

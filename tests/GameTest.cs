@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
 using Library.Scripts.Utils;
 using CodeStage.AntiCheat.ObscuredTypes;
 
@@ -43,13 +45,28 @@ public abstract class GameTest : IDisposable
         Stubs.Loop.Run(seconds);
     }
 
-    /// <summary>Starts the app as a player who has finished the first-launch tutorial.</summary>
+    /// <summary>
+    /// Starts the app as a player who has seen the first-launch tutorial, those that fire in play, and this version's
+    /// update notes.
+    /// </summary>
     protected void LaunchAfterTutorial(float seconds = 1f)
     {
         Stubs.Loop.Reset();
-        ObscuredPrefs.SetBool("doneTut_Main", true);
+        foreach (string t in new[] { "Main", "Multi", "Empty", "20", "OneSuit", "TapOrDrag", "Quit" }) ObscuredPrefs.SetBool("doneTut_" + t, true);
+        string notes = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "update_notes.txt"));
+        ObscuredPrefs.SetInt("update_latest", int.Parse(notes.Split('~')[0]));
         ObscuredPrefs.Save();
         Launch(seconds);
+    }
+
+    /// <summary>From the mode choice, opens a mode's stat card (its object name, e.g. "two suit") and plays it.</summary>
+    protected void PlayMode(string card, float seconds = 9f)
+    {
+        Do("tap classic games");
+        Stubs.Loop.Run(2f);
+        if (Regex.IsMatch(Do("look"), "(: |, )" + card + "/open")) Do("tap " + card + "/open");
+        Do("tap " + card + "/play");
+        Stubs.Loop.Run(seconds);
     }
 
     /// <summary>Quits the app (it saves) and starts it again.</summary>
@@ -57,6 +74,16 @@ public abstract class GameTest : IDisposable
     {
         commands.Quit();
         Launch(seconds);
+    }
+
+    // A save with every card home but the last foundation's king, face up on column 1.
+    protected static string NearWin(int undos, int moves, int seed)
+    {
+        StringBuilder s = new StringBuilder();
+        for (int f = 0, id = 0; f < 4; f++)
+            for (int v = 1; v <= 13; v++, id++)
+                s.Append(id + ":" + f % 2 + ":" + v + ":1:1:" + (f == 3 && v == 13 ? 0 : 5 + f) + ",");
+        return s.ToString().TrimEnd(',') + "||" + undos + "|" + moves + "|90|" + seed;
     }
 
     protected string Do(string line)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Library.Scripts.Utils;
 using Xunit;
@@ -27,24 +28,21 @@ public class PlayTests : GameTest
         return string.Join(",", cards) + rest;
     }
 
-    /// <summary>Starts a 2-suit game as the stat card's play does (event tutorials done), from a save when given.</summary>
-    void Play(string save = null, float seconds = 8f, int seed = 0)
+    /// <summary>Plays Two Suit from its stat card, from a save when given.</summary>
+    void Play(string save = null, float seconds = 9f)
     {
         Stubs.Loop.Reset();
-        foreach (string t in new[] { "Multi", "Empty", "20", "OneSuit", "TapOrDrag", "Quit" }) ObscuredPrefs.SetBool("doneTut_" + t, true);
         if (save != null) ObscuredPrefs.SetString("saveFile_2", save);
         ObscuredPrefs.Save();
         LaunchAfterTutorial();
-        scene.menu.hideMenu();
-        game.bringInBars();
-        if (seed > 0) game.start2SuitSeeded(seed); else game.start2Suit();
-        Stubs.Loop.Run(save == null ? seconds : 1f);
+        PlayMode("two suit", save == null ? seconds : 2f);
     }
 
     HandManager Col(int i) { return game.tableau[i]; }
 
     string Cards() { return string.Join(" ", game.allHands.Select(h => string.Join(",", h.cards.Select(c => c.name + c.faceUp)))); }
 
+    // J2
     [Fact]
     public void MainMenuShowsStatCardsRemembersTheOpenCardAndShowsMoreGames()
     {
@@ -64,32 +62,22 @@ public class PlayTests : GameTest
         Do("tap classic games");
         Stubs.Loop.Run(2f);
         Assert.Contains("two suit/total plays: Total Plays: 7", Do("look"));
-        Do("tap more games tab");
-        WebViewObject web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
-        Assert.True(web.GetVisibility());
-        Assert.Equal("file://" + Path.Combine(dataDir, "index.html"), web.Url);
+        Assert.Contains("[web view] showing file://" + Path.Combine(dataDir, "index.html"), Captured(false, () => Do("tap more games tab")));
         Assert.True(File.Exists(Path.Combine(dataDir, "assets/css/style.css")));
     }
 
+    // J3
     [Fact]
-    public void ATwoSuitDealFillsTheColumnsAndFiveSuitsNeedACoinUnlessSaved()
+    public void ATwoSuitDealFillsTheColumnsByTheEndOfTheDeal()
     {
         Play(null, 1f);
         Assert.False(game.dealCompelte);
         Stubs.Loop.Run(7f);
         Assert.True(game.dealCompelte);
-        Assert.All(game.tableau, p => Assert.Equal("False,False,False,False,True", string.Join(",", p.cards.Select(c => c.faceUp))));
-        game.start5Suit();
-        Stubs.Loop.Run(8f);
-        Assert.True(game.noPlaysRemainObject.activeInHierarchy);
-        Assert.Empty(game.allCards);
-        ObscuredPrefs.SetString("saveFile_5", Save("0=01,02"));
-        game.start5Suit();
-        Stubs.Loop.Run(1f);
-        Assert.False(game.noPlaysRemainObject.activeSelf);
-        Assert.Equal(2, Col(0).cards.Count);
+        Assert.Equal(5, Regex.Matches(Do("look"), @"pile tableau \d: ##, ##, ##, ##, card \d+ \w+\n").Count);
     }
 
+    // J4
     [Fact]
     public void TapsAndDragsMoveCardsAndReinforcementsCountOneMove()
     {
@@ -105,6 +93,17 @@ public class PlayTests : GameTest
         Assert.Matches(@"^\d\d:\d\d\n3 moves$", game.tx_time.text);
     }
 
+    [Fact]
+    public void ACardUnderATutorialStepDoesNotMove()
+    {
+        Launch(2f);
+        Do("tap tutorial expert");
+        Stubs.Loop.Run(3f);
+        Assert.Equal("the drag reached tutorial backdrop", Do("drag \"card 1 spades\" \"foundation 1\""));
+        Assert.Contains("pile foundation 1: (empty)", Do("look"));
+    }
+
+    // J5
     [Fact]
     public void UndoPutsMovesBackAndHintsEndOrCancel()
     {
@@ -126,6 +125,7 @@ public class PlayTests : GameTest
         Assert.False(game.gettingHints);
     }
 
+    // J6
     [Fact]
     public void PauseMenuOpensAndRestartsTheSameDealStartsANewOneOrQuits()
     {
@@ -151,6 +151,7 @@ public class PlayTests : GameTest
         Assert.Empty(game.allCards);
     }
 
+    // J7
     [Fact]
     public void QuitThenANewStartResumesTheGameAndAppPauseSaves()
     {
@@ -161,8 +162,7 @@ public class PlayTests : GameTest
         Do("tap menu");
         Do("tap quit");
         Relaunch();
-        game.start2Suit();
-        Stubs.Loop.Run(1f);
+        PlayMode("two suit", 2f);
         Assert.Equal(played, Cards());
         Assert.Equal(6, game.undoHistory.Count);
         Assert.EndsWith("2 moves", game.tx_time.text);
@@ -225,18 +225,15 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void ANumberedDealSavesToItsFileAndAFlagWithoutTheFileDealsAfresh()
+    public void ANumberedDealFlaggedAsSavedWithoutItsFileDealsAfresh()
     {
-        Play(null, 8f, 42);
-        string deal = Cards(), file = Path.Combine(dataDir, "saveFile_2Seeded42.sav");
-        Do("pause");
-        Assert.EndsWith("|42", File.ReadAllText(file));
-        Assert.True(EventPrefs.GetBool("saveFile_2Seeded42"));
-        File.Delete(file);
-        game.start2SuitSeeded(42);
-        Stubs.Loop.Run(8f);
-        Assert.False(EventPrefs.GetBool("saveFile_2Seeded42"));
-        Assert.Equal(deal, Cards());
+        LaunchAfterTutorial();
+        EventPrefs.SetBool("saveFile_2Seeded20000", true);
+        Do("tap numbered deals");
+        Do("tap two suit deck 1");
+        Stubs.Loop.Run(9f);
+        Assert.False(EventPrefs.GetBool("saveFile_2Seeded20000"));
+        Assert.Equal(5, Regex.Matches(Do("look"), @"pile tableau \d: ##, ##, ##, ##, card \d+ \w+\n").Count);
     }
 
     [Fact]

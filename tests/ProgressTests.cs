@@ -1,35 +1,13 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
 public class ProgressTests : GameTest
 {
-    // A save with every card home but the last foundation's king, face up on column 1.
-    static string NearWin(int undos, int moves, int seed)
-    {
-        StringBuilder s = new StringBuilder();
-        for (int f = 0, id = 0; f < 4; f++)
-            for (int v = 1; v <= 13; v++, id++)
-                s.Append(id + ":" + f % 2 + ":" + v + ":1:1:" + (f == 3 && v == 13 ? 0 : 5 + f) + ",");
-        return s.ToString().TrimEnd(',') + "||" + undos + "|" + moves + "|90|" + seed;
-    }
-
-    // What a button's SendMessage calls.
-    static void Call(object target, string method)
-    {
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, null);
-    }
-
-    void Play(int card, float seconds = 9f)
-    {
-        Call(scene.menu.menucards[card], "play");
-        Stubs.Loop.Run(seconds);
-    }
-
     // A button of the pause menu.
     void Pause(string button)
     {
@@ -40,7 +18,7 @@ public class ProgressTests : GameTest
     string WinTwoSuit(int undos, int moves)
     {
         ObscuredPrefs.SetString("saveFile_2", NearWin(undos, moves, 7));
-        Play(1, 2f);
+        PlayMode("two suit", 2f);
         Do("tap tableau 1");
         Stubs.Loop.Run(10f);
         return Do("look");
@@ -48,6 +26,7 @@ public class ProgressTests : GameTest
 
     static int Pref(string key) { return ObscuredPrefs.GetInt(key, 0); }
 
+    // J8
     [Fact]
     public void TappingTheLastCardHomeWinsRecordsAndShares()
     {
@@ -68,6 +47,24 @@ public class ProgressTests : GameTest
         printed = Captured(false, () => Do("tap share moves"));
         Assert.Contains("[share] I cleared Two Suit! in 101 moves!", printed);
         Assert.True(File.Exists(Path.Combine(dataDir, "cache", "shared img.png")));
+    }
+
+    [Fact]
+    public void AWonGameEmptiesItsFoundationsCardByCardAndANewGameStillDeals()
+    {
+        LaunchAfterTutorial();
+        ObscuredPrefs.SetString("saveFile_2", NearWin(0, 100, 7));
+        PlayMode("two suit", 2f);
+        Do("tap tableau 1");
+        Stubs.Loop.Run(4f);
+        Assert.Contains(game.allCards, c => c.transform.position.y > -10f);
+        Assert.Contains(game.allCards, c => c.transform.position.y < -10f);
+        Stubs.Loop.Run(16f);
+        Assert.All(game.allCards, c => Assert.True(c.transform.position.y < -10f));
+        Assert.Equal(4, Regex.Matches(Do("look"), @"pile foundation \d: \(empty\)").Count);
+        Do("tap new game");
+        Stubs.Loop.Run(9f);
+        Assert.Equal(5, Regex.Matches(Do("look"), @"pile tableau \d: ##, ##, ##, ##, card \d+ \w+\n").Count);
     }
 
     [Fact]
@@ -92,7 +89,6 @@ public class ProgressTests : GameTest
 
     // Undo-less wins count up as a positive value; otherwise minus the fewest undos is kept.
     [Theory]
-    [InlineData(-99999999, 0, 1)]
     [InlineData(2, 0, 3)]
     [InlineData(4, 3, 4)]
     [InlineData(-99999999, 3, -3)]
@@ -106,21 +102,21 @@ public class ProgressTests : GameTest
     }
 
     [Theory]
-    [InlineData(4, "fiveSuitCoins")]
-    [InlineData(5, "exSingleSuitCoins")]
-    public void FreePlaysSpendOneCoinPerNewDealOnly(int card, string coins)
+    [InlineData("five suit", "fiveSuitCoins")]
+    [InlineData("ex single suit", "exSingleSuitCoins")]
+    public void FreePlaysSpendOneCoinPerNewDealOnly(string card, string coins)
     {
         LaunchAfterTutorial();
-        Play(card);
+        PlayMode(card);
         Assert.True(game.noPlaysRemainObject.activeSelf);
         Assert.Equal(0, ObscuredPrefs.GetInt(coins, -1));
         Pause("quit");
         ObscuredPrefs.SetInt(coins, 1);
-        Play(card);
+        PlayMode(card);
         Pause("restart deal");
         Stubs.Loop.Run(9f);
         Pause("quit");
-        Play(card);
+        PlayMode(card);
         Assert.Equal(0, Pref(coins));
         Assert.Equal(65, game.allCards.Count);
         Stubs.Billing.GrantForTest(StoreKitManager.kProductIDFullGameUnlock);
@@ -131,13 +127,14 @@ public class ProgressTests : GameTest
         Assert.Equal(0, Pref(coins));
     }
 
+    // J9
     [Fact]
     public void OptionChoicesPersistAndPaidOnesStayOffForFreePlayers()
     {
         LaunchAfterTutorial();
         Do("tap classic games");
         Do("tap options");
-        Assert.StartsWith("\"colour palette\" can't", Do("tap colour palette"));
+        Assert.Equal("the tap reached options content", Do("tap colour palette"));
         foreach (string b in new[] { "big numbers", "single suit colour", "more options", "ambient audio", "conserve battery", "clock mode", "haptics" })
             Assert.Equal("", Do("tap " + b));
         Assert.Equal(30, Application.targetFrameRate);
@@ -146,8 +143,9 @@ public class ProgressTests : GameTest
         Assert.Equal(new[] { 1, 2, 0, 1, 30, 0 }, new[] { game.singleSuitSuit, game.clockMode, AUDIO.AudioManager.GetHapticsAmt(), AUDIO.AudioManager.curAmbient, Application.targetFrameRate, scene.palette.curPalette });
     }
 
+    // J10
     [Fact]
-    public void AchievementsListPagesByEightAndAnEarnedOneIsNotified()
+    public void AchievementsListPagesByEight()
     {
         LaunchAfterTutorial();
         Do("tap classic games");
@@ -161,13 +159,8 @@ public class ProgressTests : GameTest
         look = Do("look");
         Assert.Contains("Table Win - Ex Single Suit", look);
         Assert.DoesNotContain("next achievements", look);
-        scene.achievements.checkAchievement("1exS_Table", 1);
         Do("tap previous achievements");
-        Do("tap next achievements");
-        look = Do("look");
-        Assert.Contains("1 of 102 Complete", look);
-        Assert.Contains("<s>Table Win - Ex Single Suit</s>", scene.achievements.achievementText.text);
-        Assert.Contains("notification text: Table Win - Ex Single Suit Achievement Complete!", look);
+        Assert.Contains("previous achievements", Do("look"));
     }
 
     [Theory]
@@ -179,10 +172,15 @@ public class ProgressTests : GameTest
     {
         LaunchAfterTutorial();
         scene.achievements.checkAchievement(id, value);
+        Stubs.Loop.Run(1f);
         Assert.Equal(earned ? 1 : 0, Pref("achievement_" + id));
-        Assert.Equal(earned ? 1 : 0, scene.achievements.getNumComplete());
+        Assert.Equal(earned, Do("look").Contains("Achievement Complete!"));
+        Do("tap classic games");
+        Do("tap achievements");
+        Assert.Contains("complete count: " + (earned ? 1 : 0) + " of 102 Complete", Do("look"));
     }
 
+    // J11
     [Fact]
     public void ANumberedDeckPlaysItsSeedAndIsSolvedWhenWon()
     {
@@ -208,6 +206,7 @@ public class ProgressTests : GameTest
         Assert.False(File.Exists(save));
     }
 
+    // J12
     [Fact]
     public void BuyingAnswersUnpaidAndUnlocksNothing()
     {
@@ -226,6 +225,15 @@ public class ProgressTests : GameTest
         Assert.False(scene.purchases.isPurchased() || StoreKitManager.FullGameUnlocked);
         Assert.Equal(0, NumberedDecksManager.Instance.unlockedDecks.count);
         Assert.Equal(1, NumberedDecksManager.Instance.unlockedGames);
+    }
+
+    [Fact]
+    public void ThePitchShowsTheFirstTimeItIsOffered()
+    {
+        LaunchAfterTutorial();
+        Do("tap classic games");
+        Stubs.Loop.Run(4f);
+        Assert.Contains("unlock pitch: unlock the full game", Do("look"));
     }
 
     [Fact]

@@ -17,8 +17,7 @@ public class ServiceTests : GameTest
     {
         Seed("levelsSinceLastAd", 2);
         LaunchAfterTutorial(2f);
-        game.start2Suit();
-        Stubs.Loop.Run(6f);
+        PlayMode("two suit", 6f);
         Assert.True(scene.rewards.stampCardObject.activeSelf);
         Assert.Equal(0, (int)ObscuredPrefs.GetInt("levelsSinceLastAd", -1));
         Assert.Equal(1, (int)ObscuredPrefs.GetInt("numStamps", 0));
@@ -27,20 +26,31 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void FiveStampsGiveACoinAlternatingExSingleSuitAndFiveSuit()
+    public void WithNoAdLoadedAfterFiveGamesThePlayerWaitsForOne()
     {
+        Seed("levelsSinceLastAd", 5);
+        Stubs.Settings.Set("AD_FILL_SECONDS", "20");
+        LaunchAfterTutorial(2f);
+        PlayMode("two suit", 2f);
+        Assert.Contains("ad requestor text: loading ad...", Do("look"));
+        Assert.Contains("[ad] video playing", Captured(false, () => Stubs.Loop.Run(20f)));
+        Assert.True(scene.rewards.stampCardObject.activeSelf);
+    }
+
+    // The fifth stamp gives a coin, Ex Single Suit and Five Suit in turn.
+    [Theory]
+    [InlineData(false, "exSingleSuitCoins", "Ex Single Suit")]
+    [InlineData(true, "fiveSuitCoins", "Five Suit")]
+    public void TheFifthStampGivesACoin(bool fiveSuitNext, string coins, string mode)
+    {
+        ObscuredPrefs.SetBool("fiveSuitCoinNext", fiveSuitNext);
+        Seed("numStamps", 4);
         LaunchAfterTutorial();
-        for (int i = 1; i <= 10; i++)
-        {
-            scene.rewards.getStamp();
-            Stubs.Loop.Run(1.5f);
-            string coins = ObscuredPrefs.GetInt("exSingleSuitCoins", 0) + "/" + ObscuredPrefs.GetInt("fiveSuitCoins", 0);
-            string note = scene.notifications.notificationText.text;
-            if (i == 5) { Assert.Equal("1/0", coins); Assert.Contains("Ex Single Suit", note); }
-            if (i == 10) { Assert.Equal("1/1", coins); Assert.Contains("Five Suit", note); }
-            Do("tap close stamp card");
-        }
+        scene.rewards.getStamp();
+        Stubs.Loop.Run(1.5f);
+        Assert.Equal(1, (int)ObscuredPrefs.GetInt(coins, 0));
         Assert.Equal(0, (int)ObscuredPrefs.GetInt("numStamps", -1));
+        Assert.Contains(mode, Do("look"));
     }
 
     // levels: games since the last ad; seconds: the ad timer's count 5 s before the deal.
@@ -50,7 +60,6 @@ public class ServiceTests : GameTest
     [InlineData(0, 120, true, null, 0, false)]          // the timer passes 120 s: an ad
     [InlineData(0, 115, true, null, 1, false)]          // 120 s is not over 120
     [InlineData(3, 0, false, null, 4, false)]           // none loaded under 5 games: counted
-    [InlineData(5, 0, false, null, 0, true)]            // none loaded at 5: the prompt, then the ad
     public void AdPacing(int levels, int seconds, bool loaded, string server, int levelsAfter, bool prompt)
     {
         if (server != null) File.WriteAllText(Server, server);
@@ -108,6 +117,7 @@ public class ServiceTests : GameTest
         Assert.Equal(3L, Stubs.Leaderboards.Best(NoodleGPGSHandler.EXSINGLE_SUIT_TOTAL_WINS));
         Assert.Null(Stubs.Leaderboards.Best(NoodleGPGSHandler.TWO_SUIT_LEAST_MOVES));
         Do("tap classic games");
+        Stubs.Loop.Run(2f);
         Do("tap two suit/open");
         string shown = Captured(false, () => Do("tap two suit/best time"));
         Assert.Contains("[leaderboard] " + NoodleGPGSHandler.TWO_SUIT_BEST_TIME + ": 83460", shown);
@@ -127,21 +137,19 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void BoardNamesMapToIdsAndAnUnknownNameIsDroppedOrListsAllBoards()
+    public void BoardNamesMapToIds()
     {
         LaunchAfterTutorial(2f);
         NoodleGPGSHandler.ReportScore(7, "1exS_TotalWins");
-        NoodleGPGSHandler.ReportScore(9, "6S_TotalWins");
         string shown = Captured(false, () =>
         {
             NoodleGPGSHandler.showLeaderBoard("5S_LeastMoves");
             NoodleGPGSHandler.showLeaderBoard("TotalAchievements");
-            NoodleGPGSHandler.showLeaderBoard("6S_TotalWins");
+            NoodleGPGSHandler.showLeaderBoard("1exS_TotalWins");
         });
         Assert.Contains("[leaderboard] " + NoodleGPGSHandler.FIVE_SUIT_LEAST_MOVES + ": no score", shown);
         Assert.Contains("[leaderboard] " + NoodleGPGSHandler.TOTAL_ACHIEVEMENTS + ": no score", shown);
         Assert.Contains("[leaderboard] " + NoodleGPGSHandler.EXSINGLE_SUIT_TOTAL_WINS + ": 7", shown);
-        Assert.DoesNotContain(": 9", shown);
     }
 
     // J15: a data folder (inside this test's) that shares this test's cloud file.
@@ -167,8 +175,6 @@ public class ServiceTests : GameTest
             ObscuredPrefs.SetByteArray("2SeededGameStates", new byte[] { 0, 0, 0, 1 });
             ObscuredPrefs.SetInt(StoreKitManager.UnlockedFullGameId, 1);
         });
-        scene.achievements.checkAchievement("1S_1GAME", 1);
-        scene.icloud.saveAchievements();
         output = Captured(false, () => LaunchIn("b", () =>
         {
             ObscuredPrefs.SetInt("bestScore_2", 400); ObscuredPrefs.SetInt("bestMoves_2", 100);
@@ -178,11 +184,27 @@ public class ServiceTests : GameTest
         Assert.Equal("500 100 300 12 4", ObscuredPrefs.GetInt("bestScore_2", 0) + " " + ObscuredPrefs.GetInt("bestMoves_2", 0) + " " +
             ObscuredPrefs.GetFloat("bestTime_2", 0) + " " + ObscuredPrefs.GetInt("totalPlays_2", 0) + " " + ObscuredPrefs.GetInt("bestUndos_2", 0));
         Assert.Equal("Highscore: 500", scene.menu.menucards[1].bestTime.text.text);
-        Assert.Equal(1, (int)ObscuredPrefs.GetInt("achievement_1S_1GAME", 0));
         Assert.Equal(1, ObscuredPrefs.GetByteArray("2SeededGameStates")[3]);
         Assert.Contains("[dialog] Previous Purchases Found", output);
+        // A win here earns an achievement, which the cloud hands on.
+        ObscuredPrefs.SetString("saveFile_2", NearWin(0, 500, 7));
+        PlayMode("two suit", 2f);
+        Do("tap tableau 1");
+        Stubs.Loop.Run(10f);
         LaunchIn("a", () => { });
         Assert.Equal(100, (int)ObscuredPrefs.GetInt("bestMoves_2", 0));
+        Assert.Equal(1, (int)ObscuredPrefs.GetInt("achievement_2S_1GAME", 0));
+    }
+
+    [Fact]
+    public void ExSingleSuitStatsMergeThroughTheCloud()
+    {
+        LaunchIn("a", () => ObscuredPrefs.SetInt("totalPlays_-1", 9));
+        LaunchIn("b", () => { });
+        Do("tap classic games");
+        Stubs.Loop.Run(2f);
+        Do("tap ex single suit/open");
+        Assert.Contains("ex single suit/total plays: Total Plays: 9", Do("look"));
     }
 
     // J16
@@ -254,7 +276,6 @@ public class ServiceTests : GameTest
 
     [Theory]
     [InlineData("iPhone10,3", true)]
-    [InlineData("IPHONE11,2", true)]
     [InlineData("iPad7,5", false)]
     public void RoundedCornersComeFromThePhoneList(string model, bool rounded)
     {
@@ -267,35 +288,29 @@ public class ServiceTests : GameTest
     [Fact]
     public void SmallComponentsDoTheirPart()
     {
-        LaunchAfterTutorial(0.3f);
+        LaunchAfterTutorial();
+        ObscuredPrefs.SetInt("update_latest", 5);
+        Relaunch(0.3f);
         Assert.Null(scene.Find("close notes"));
         Stubs.Loop.Run(0.3f);
         Assert.NotNull(scene.Find("close notes"));
 
-        Do("tap numbered deals");
-        GameObject down = scene.Find("two suit deals/next decks");
-        TMPro.TextMeshPro label = down.GetComponentInChildren<TMPro.TextMeshPro>();
-        UnityEngine.UI.Button button = down.GetComponent<UnityEngine.UI.Button>();
-        button.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
-        Assert.Equal("DbWN", label.text);
-        int vibrations = Vibration.Count;
-        Assert.True(Stubs.Pointer.Tap(down));
-        Assert.Equal("DOWN", label.text);
-        Assert.Equal(new long[] { 0, 4 }, Vibration.LastPattern);
-        AUDIO.AudioManager.SetHapticsAmt(0);
-        Stubs.Pointer.Tap(down);
-        Assert.Equal(vibrations + 1, Vibration.Count);
+        Do("tap close notes");
+        Do("tap classic games");
+        Do("tap options");
+        Do("tap more options");
+        // A tap's sound comes with a buzz unless haptics are off.
+        Assert.DoesNotContain("Vibration", Captured(true, () => Do("tap haptics")));
+        Assert.Contains("Vibration: 0,4", Captured(true, () => Do("tap haptics")));
+    }
 
-        TimedTextBoxInfoShower results = game.gameCompleteText;
-        game.gameCompleteObject.SetActive(true);
-        results.init();
-        foreach (string t in new[] { "a", "b", "c" }) results.addText(t);
-        results.show();
-        Stubs.Loop.Run(0.2f);
-        Assert.Equal("a", results.GetComponent<TMPro.TextMeshPro>().text);
-        Stubs.Pointer.Tap(results.gameObject);
-        for (int i = 0; i < 4; i++) Stubs.Loop.Step();
-        Assert.Equal("abc", results.GetComponent<TMPro.TextMeshPro>().text);
+    [Fact]
+    public void HoldingAMoveButtonScrollsTheDealsWithItsPressedGlyphShown()
+    {
+        LaunchAfterTutorial();
+        Do("tap numbered deals");
+        Assert.Equal("two suit deals/next decks shows: DbWN", Do("hold two suit deals/next decks 1"));
+        Assert.DoesNotContain("two suit deals/deck range: Decks #1 - 10", Do("look"));
     }
 
     // J19

@@ -1,6 +1,7 @@
 // Stand-in for the Heyzap ads SDK (namespaces Heyzap and com.heyzap.sdk.ads; not rebuilt): a plain ad network
-// with fill. Fetch makes an ad available a moment later ("available"); Show plays it ("show", then "hide" a few
-// simulated seconds later; an incentivized one first "incentivized_result_complete"). Answers come on later frames.
+// with fill. Fetch makes an ad available ("available") after setting AD_FILL_SECONDS (default 0.5 simulated seconds);
+// Show plays it ("show", then "hide" a few simulated seconds later; an incentivized one first
+// "incentivized_result_complete"). Answers come on later frames.
 using System;
 using UnityEngine;
 
@@ -27,7 +28,6 @@ namespace Heyzap
     // One ad type's state: whether an ad is loaded, loading or playing, and who listens.
     internal class HZAdUnit
     {
-        const float FetchSeconds = 0.5f;
         const float PlaySeconds = 3f;
 
         readonly string kind;
@@ -64,7 +64,8 @@ namespace Heyzap
             if (available || fetching) return;
             fetching = true;
             int gen = generation;
-            Stubs.Loop.Later(FetchSeconds, () => {
+            float fill = float.Parse(Stubs.Settings.Get("AD_FILL_SECONDS", "0.5"), System.Globalization.CultureInfo.InvariantCulture);
+            Stubs.Loop.Later(fill, () => {
                 if (gen != generation) return;
                 fetching = false;
                 available = true;

@@ -13,13 +13,13 @@ public static class NoodleNewsClient
     public static event Action<bool> OnDidDismissCreative;
 
     /// <summary>True once StartSession ran in this process.</summary>
-    public static bool SessionStarted { get; private set; }
+    private static bool sessionStarted;
 
     static NoodleNewsClient()
     {
         Stubs.Loop.OnReset += () =>
         {
-            SessionStarted = false;
+            sessionStarted = false;
             OnWillShowCreative = null;
             OnDidDismissCreative = null;
         };
@@ -27,7 +27,7 @@ public static class NoodleNewsClient
 
     public static void StartSession(string store, bool limitTracking)
     {
-        SessionStarted = true;
+        sessionStarted = true;
         Debug.Log("News session started (store " + store + ", tracking " + (limitTracking ? "limited" : "allowed") + ")");
     }
 
@@ -43,7 +43,7 @@ public static class NoodleNewsClient
 
     private static void Present(string what)
     {
-        if (!SessionStarted)
+        if (!sessionStarted)
         {
             Debug.Log("News: no session, nothing shown");
             return;

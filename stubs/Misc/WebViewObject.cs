@@ -15,9 +15,6 @@ public class WebViewObject : MonoBehaviour
     private string loadedUrl;
     private int loadRequest;
 
-    /// <summary>The page that finished loading last, or null.</summary>
-    public string Url { get { return loadedUrl; } }
-
     public void Init(Action<string> cb = null, bool transparent = false, string ua = "", Action<string> err = null,
         Action<string> httpErr = null, Action<string> ld = null, bool enableWKWebView = false, Action<string> started = null)
     {
@@ -35,11 +32,6 @@ public class WebViewObject : MonoBehaviour
         bool wasVisible = visible;
         visible = v;
         if (v && !wasVisible && loadedUrl != null) ShowPage();
-    }
-
-    public bool GetVisibility()
-    {
-        return visible;
     }
 
     public void LoadURL(string url)

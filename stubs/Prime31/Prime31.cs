@@ -9,17 +9,8 @@ namespace Prime31
 {
     public static class FlurryAnalytics
     {
-        /// <summary>True once startSession ran in this process.</summary>
-        public static bool sessionStarted { get; private set; }
-
-        static FlurryAnalytics()
-        {
-            Stubs.Loop.OnReset += () => sessionStarted = false;
-        }
-
         public static void startSession(string apiKey, bool enableCrashReporting)
         {
-            sessionStarted = true;
             Debug.Log("Analytics: session started");
         }
 

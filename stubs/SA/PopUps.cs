@@ -1,6 +1,6 @@
 // Stand-in for the iOS native plugin's pop-ups and share sheet (IOSNativePopUpManager, IOSDialog, IOSDialogResult,
-// IOSSocialManager; not rebuilt): each prints what it shows; a dialog's answer comes on a later frame from
-// setting DIALOG_ANSWER ("yes", "no" or "later").
+// IOSSocialManager; not rebuilt): each prints what it shows; a dialog's answer comes after a player's moment (a
+// simulated second) from setting DIALOG_ANSWER ("yes", "no" or "later").
 using System;
 using UnityEngine;
 using SA.Common.Pattern;
@@ -31,7 +31,7 @@ public class IOSDialog
         IOSDialog dialog = new IOSDialog();
         dialog.Title = title;
         Console.WriteLine("[dialog] " + title + ": " + message + " [" + yes + " / " + no + "]");
-        Stubs.Loop.Later(0f, dialog.Answer);
+        Stubs.Loop.Later(1f, dialog.Answer);
         return dialog;
     }
 

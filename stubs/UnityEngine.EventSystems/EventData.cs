@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems event data (engine, not rebuilt): BaseEventData, PointerEventData
-// (screen-pixel position, button, drag target), filled in by Stubs.Pointer.
+// (screen-pixel position, button, press and drag targets), filled in by Stubs.Pointer.
 
 namespace UnityEngine.EventSystems
 {
@@ -24,6 +24,7 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public InputButton button { get; set; }
+        public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
     }
 }

@@ -7,11 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -223,11 +218,11 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver, false); }
+        public void SendMessage(string methodName) { SendMessage(methodName, null, true, false); }
 
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver, true); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, true, true); }
 
-        private void SendMessage(string methodName, object value, SendMessageOptions options, bool hasValue)
+        private void SendMessage(string methodName, object value, bool requireReceiver, bool hasValue)
         {
             // The engine sends no message to an object that is not active.
             if (!activeInHierarchy) return;
@@ -237,7 +232,7 @@ namespace UnityEngine
                 if (!Live(c) || !(c is MonoBehaviour)) continue;
                 if (Stubs.Messages.Send(c, methodName, value, hasValue)) received = true;
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received && requireReceiver)
             {
                 Stubs.Loop.LogError("SendMessage " + methodName + " has no receiver! (on '" + name + "')");
             }
