@@ -127,8 +127,8 @@ public class Commands
         if (name.Length == 0) return "tap what?";
         GameObject target = Resolve(name, true);
         if (target == null) return "nothing called \"" + name + "\" here";
-        Vector2 point = Stubs.Pointer.ScreenPoint(TouchPoint(target));
-        GameObject hit = Stubs.Pointer.Hit(point);
+        Vector2 point;
+        GameObject hit = Touched(target, out point);
         if (hit == null) return Nothing(name, point);
         Stubs.Pointer.Tap(hit, point);
         Settle();
@@ -145,8 +145,8 @@ public class Commands
         string name = rest.Substring(0, space).Trim().Trim('"');
         GameObject target = Resolve(name, true);
         if (target == null) return "nothing called \"" + name + "\" here";
-        Vector2 point = Stubs.Pointer.ScreenPoint(TouchPoint(target));
-        GameObject hit = Stubs.Pointer.Hit(point);
+        Vector2 point;
+        GameObject hit = Touched(target, out point);
         if (hit == null) return Nothing(name, point);
         UnityEngine.EventSystems.PointerEventData press = Stubs.Pointer.Press(hit, point);
         Stubs.Loop.Run(seconds);
@@ -163,6 +163,13 @@ public class Commands
     {
         if (target.GetComponent<CardInfo>() != null) return target.transform.position + new Vector3(0, 0.8f, 0);
         return target.transform.position;
+    }
+
+    /// <summary>What a touch at target's place reaches (null: nothing), and that place in screen pixels.</summary>
+    static GameObject Touched(GameObject target, out Vector2 point)
+    {
+        point = Stubs.Pointer.ScreenPoint(TouchPoint(target));
+        return Stubs.Pointer.Hit(point);
     }
 
     static string Nothing(string name, Vector2 point)
@@ -218,8 +225,8 @@ public class Commands
 
         // The finger keeps its hold on the card, so the card comes to lie on the drop point.
         Vector3 grip = TouchPoint(what) - what.transform.position;
-        Vector2 start = Stubs.Pointer.ScreenPoint(TouchPoint(what));
-        GameObject hit = Stubs.Pointer.Hit(start);
+        Vector2 start;
+        GameObject hit = Touched(what, out start);
         if (hit == null) return Nothing(what.name, start);
         Stubs.Pointer.Drag(hit, start, Stubs.Pointer.ScreenPoint(DropPoint(onto) + grip));
         Settle();
@@ -446,12 +453,20 @@ public class Commands
             // An empty pile shows only while its outline does (a game is on).
             if (pile.cards.Count == 0 && (pile.baseObject == null || !pile.baseObject.activeInHierarchy)) continue;
             List<string> cards = new List<string>();
+            // A second face-up card of one name in the pile is "#2", and so on.
+            Dictionary<string, int> seen = new Dictionary<string, int>();
             foreach (CardInfo c in pile.cards)
             {
                 if (c == null) continue;
-                // A second face-up card of one name in the pile is "#2", and so on.
-                int same = cards.FindAll(n => n == c.name || n.StartsWith(c.name + "#")).Count;
-                cards.Add(!c.faceUp ? "##" : same > 0 ? c.name + "#" + (same + 1) : c.name);
+                if (!c.faceUp)
+                {
+                    cards.Add("##");
+                    continue;
+                }
+                int n;
+                seen.TryGetValue(c.name, out n);
+                seen[c.name] = ++n;
+                cards.Add(n > 1 ? c.name + "#" + n : c.name);
             }
             sb.Append("pile ").Append(pile.name).Append(": ").Append(cards.Count > 0 ? string.Join(", ", cards) : "(empty)").Append('\n');
         }
@@ -509,7 +524,8 @@ public class Commands
         TWButton tw = t.GetComponent<TWButton>();
         UnityEngine.UI.Button b = t.GetComponent<UnityEngine.UI.Button>();
         if ((tw == null || !tw.enabled || tw.disabled) && (b == null || !b.enabled || !b.IsInteractable())) return false;
-        GameObject hit = Stubs.Pointer.Hit(Stubs.Pointer.ScreenPoint(TouchPoint(t.gameObject)));
+        Vector2 point;
+        GameObject hit = Touched(t.gameObject, out point);
         return hit != null && Reached("tap", t.gameObject, hit).Length == 0;
     }
 
