@@ -299,13 +299,13 @@ public class AchievementHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Counts the in-memory flags, so completions from earlier sessions, which exist only in prefs,
-	/// are not included.
+	/// Counts the completions stored in prefs, as renderPage shows them, so those from earlier
+	/// sessions are included.
 	/// </summary>
 	public int getNumComplete() {
 		int ret = 0;
 		foreach(AchievementInfo info in achievements) {
-			if (info.achieved) {
+			if (Convert.ToBoolean(ObscuredPrefs.GetInt("achievement_"+info.ID, 0))) {
 				ret+=1;
 			}
 		}

@@ -27,6 +27,7 @@ public class AllDecksPurchasedText : MonoBehaviour
 
     void OnDestroy()
     {
+        StoreKitManager.Instance.onInit -= UpdateText;
         if (NumberedDecksManager.Instance)
         {
             NumberedDecksManager.Instance.unlockedDecks.countChanged -= DecksUnlockedChanged;

@@ -168,8 +168,9 @@ public class FreeplayRewardsCard : MonoBehaviour {
     }
 
     private void Update () {
-        // Escape is only handled while the backdrop is active, i.e. while the card is up.
-        if (Input.GetKeyDown (KeyCode.Escape) && backdrop.gameObject.activeSelf) {
+        // Escape is only handled while the backdrop is active, i.e. while the card is up, and back
+        // is enabled, i.e. once the intro has ended.
+        if (Input.GetKeyDown (KeyCode.Escape) && backdrop.gameObject.activeSelf && NoodleBackHandler.instance.backEnabled) {
             hide ();
         }
     }

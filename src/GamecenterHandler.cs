@@ -36,11 +36,13 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
     #region gpgs
 
     /// <summary>
-    /// Handlers are added on every call made while logged out. Because OnApplicationPause clears
-    /// loggedIn, each resume can add them again.
+    /// Handlers are set on every call made while logged out, removed first so that each resume
+    /// (OnApplicationPause clears loggedIn) leaves one of each.
     /// </summary>
     public void initGamecenter () {
         if (!loggedIn) {
+            GameCenterManager.OnAuthFinished -= OnAuthFinished;
+            GameCenterManager.OnScoreSubmitted -= OnScoreSubmited;
             GameCenterManager.OnAuthFinished += OnAuthFinished;
             GameCenterManager.OnScoreSubmitted += OnScoreSubmited;
 

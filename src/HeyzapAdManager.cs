@@ -87,9 +87,11 @@ public class HeyzapAdManager : MonoBehaviour {
 		if (showAds) {
 			HeyzapAds.Start ("YOUR_HEYZAP_PUBLISHER_ID", 16);
 			
-			// The video listener must be set before the first fetch so the "available" and "show"
+			// The listeners must be set before the first fetch so the "available" and "show"
 			// events reach this class.
 			setupVideoListener();
+			setupInterstitialListener();
+			setupIncentivizedListener();
 				
 			HZVideoAd.Fetch();
 		}
@@ -137,8 +139,7 @@ public class HeyzapAdManager : MonoBehaviour {
 
 		Debug.Log( "ShowInterstitial" );
 		
-		// Set before the level check, so it stays true even when no interstitial is shown on this
-		// call.
+		// Set before the level check and cleared again when no interstitial is shown on this call.
 		showingAd = true;	
 	
 
@@ -153,6 +154,7 @@ public class HeyzapAdManager : MonoBehaviour {
 				{
 					HZInterstitialAd.Show();
 					interstitialShown = true;
+					levelsSinceLastAd = 0;
 				}
 				else if ( !HZInterstitialAd.IsAvailable() )
 				{
@@ -166,11 +168,13 @@ public class HeyzapAdManager : MonoBehaviour {
 				// When no ad was ready the counter keeps rising, so the next call tries again
 				// instead of waiting minLevels more levels.
 				levelsSinceLastAd++;
+				showingAd = false;
 			}
 		}
 		else
 		{
 			levelsSinceLastAd++;
+			showingAd = false;
 		}
 
 		// Saved on every call so a crash or quit keeps the count.

@@ -71,6 +71,7 @@ public class ISAdHandler : MonoBehaviour
             IronSource.Agent.init(info, IronSourceAdUnits.INTERSTITIAL);
             IronSource.Agent.init(info, IronSourceAdUnits.BANNER);
             
+            videoNeedsInit = this.disableCache;
             if (!this.disableCache)
                 IronSource.Agent.init(info, IronSourceAdUnits.REWARDED_VIDEO);
             
@@ -85,7 +86,7 @@ public class ISAdHandler : MonoBehaviour
             videoNeedsInit = this.disableCache;
 
             if (!this.disableCache)
-                IronSource.Agent.init("YOUR_IRONSOURCE_APP_KEY", IronSourceAdUnits.REWARDED_VIDEO);
+                IronSource.Agent.init(info, IronSourceAdUnits.REWARDED_VIDEO);
         }
 
         IronSource.Agent.validateIntegration();
@@ -299,6 +300,7 @@ public class ISAdHandler : MonoBehaviour
 
     void InterstitialAdShowFailedEvent(IronSourceError error)
     {
+        interstitialReady = false;
         loadingInterstitial = false;
         StartCoroutine(launchFunctionIn(60.0f, "loadInterstitial"));
 

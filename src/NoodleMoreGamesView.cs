@@ -99,6 +99,12 @@ public class NoodleMoreGamesView : MonoBehaviour
             Debug.Log("url saving: " + dst);
             WWW www = new WWW(src);
             yield return www;
+            // A file that fails to load is not written, and a failed index.html is not loaded.
+            if (www.error != null)
+                {
+                Debug.Log("url saving failed: " + src + ": " + www.error);
+                continue;
+                }
             Debug.Log("url saving2: " + dst);
             byte[] result = www.bytes;
             File.WriteAllBytes(dst, result);

@@ -77,6 +77,7 @@ public class NoodleNewsHandler : MonoBehaviour
             if (afterFirstLaunch && !ObscuredPrefs.GetBool("100GamesWon", false))
                 {
                 NoodleNewsClient.ShowCreative();
+                afterFirstLaunch = false;
                 }
 
             PlayerPrefs.SetInt("firstLaunch", 1);

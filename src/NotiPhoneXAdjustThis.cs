@@ -11,8 +11,8 @@ public class NotiPhoneXAdjustThis : MonoBehaviour
 
     void Start()
         {
-        // The offsets are added to the default layout on every device except iPhone X.
-        if (!Platform.isiPhoneX())
+        // The offsets are added to the default layout on every device without rounded corners.
+        if (!NoodleRoundedCorners.instance.isRounded())
             {
             transform.localPosition += position;
             transform.localScale += scale;

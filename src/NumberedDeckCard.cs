@@ -58,7 +58,7 @@ public class NumberedDeckCard : MonoBehaviour
     }
 
     /// <summary>
-    /// Must run before OnDestroy, which reads gameState through dealsView and deckNumber.
+    /// OnDestroy reads gameState through dealsView and deckNumber only once this has run.
     /// </summary>
     public void Initialize(DealsView dealsView, int deckNumber)
     {
@@ -70,7 +70,8 @@ public class NumberedDeckCard : MonoBehaviour
 
     void OnDestroy()
     {
-        gameState.stateChanged -= UpdateDisplay;
+        if (dealsView != null)
+            gameState.stateChanged -= UpdateDisplay;
     }
 
     const string lockedCharacter = "<color=#FFC600>\uE000</color> ";

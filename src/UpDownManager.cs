@@ -1977,8 +1977,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
         gettingHints = false;
 
-        // Index 0 is never cancelled here.
-        if(cleanup && hintCardIndex > 0 && hintCardIndex < allCards.Count)
+        if(cleanup && hintCardIndex >= 0 && hintCardIndex < allCards.Count)
             allCards[hintCardIndex].cancelSampleMove();
 
         LeanTween.value(hintOverlay, hintOverlaySprite.color, new Color(0, 0, 0, 0), 0.3f).

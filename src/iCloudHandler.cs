@@ -41,6 +41,12 @@ public class iCloudHandler : MonoBehaviour {
         refreshiCloudData ();
     }
 
+    void OnDestroy () {
+        iCloudManager.OnCloudInitAction -= OnCloundInitAction;
+        iCloudManager.OnCloudDataReceivedAction -= OnCloudDataReceivedAction;
+        iCloudManager.OnStoreDidChangeExternally -= HandleOnStoreDidChangeExternally;
+    }
+
     #region achievements
 
     /// <summary>

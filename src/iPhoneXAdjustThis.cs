@@ -9,11 +9,11 @@ public class iPhoneXAdjustThis : MonoBehaviour {
     public float rtHeight;
 
     /// <summary>
-    /// Adds the offsets once at start, only when Platform.isiPhoneX() is true; the size is set
-    /// outright, not added.
+    /// Adds the offsets once at start, only on a rounded-corner screen (the check iPhoneXAdjust
+    /// uses); the size is set outright, not added.
     /// </summary>
     void Start () {
-        if (Platform.isiPhoneX ()) {
+        if (NoodleRoundedCorners.instance.isRounded ()) {
             transform.localPosition += position;
             transform.localScale += scale;
 

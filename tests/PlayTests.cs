@@ -64,6 +64,10 @@ public class PlayTests : GameTest
         Assert.Contains("two suit/total plays: Total Plays: 7", Do("look"));
         Assert.Contains("[web view] showing file://" + Path.Combine(dataDir, "index.html"), Captured(false, () => Do("tap more games tab")));
         Assert.True(File.Exists(Path.Combine(dataDir, "assets/css/style.css")));
+        File.Delete(Path.Combine(dataDir, "assets/css/style.css"));
+        Stubs.Settings.Set("STREAMING_ASSETS", Path.Combine(dataDir, "missing"));
+        Relaunch(2f);
+        Assert.False(File.Exists(Path.Combine(dataDir, "assets/css/style.css")));
     }
 
     // J3

@@ -147,11 +147,13 @@ public class ProgressTests : GameTest
     [Fact]
     public void AchievementsListPagesByEight()
     {
+        ObscuredPrefs.SetInt("achievement_1S_1GAME", 1);
+        ObscuredPrefs.Save();
         LaunchAfterTutorial();
         Do("tap classic games");
         Do("tap achievements");
         string look = Do("look");
-        Assert.Contains("complete count: 0 of 102 Complete", look);
+        Assert.Contains("complete count: 1 of 102 Complete", look);
         Assert.Contains("Rocketship fingers", look);
         Assert.DoesNotContain("Pencil", look);
         Assert.DoesNotContain("previous achievements", look);

@@ -26,6 +26,27 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
+    public void AStaticInterstitialGivesAStampAndRestartsThePacingAndARewardedVideoShowsAsAnAd()
+    {
+        Seed("levelsSinceLastAd", 2);
+        LaunchAfterTutorial(2f);
+        scene.heyzap.ShowInterstitial();
+        Stubs.Loop.Run(1f);
+        scene.heyzap.ShowInterstitial();
+        Stubs.Loop.Run(4f);
+        Assert.True(scene.rewards.stampCardObject.activeSelf);
+        Do("tap close stamp card");
+        Assert.DoesNotContain("[ad] interstitial playing", Captured(false, () => { scene.heyzap.ShowInterstitial(); Stubs.Loop.Run(4f); }));
+        scene.ads.isRewardedVideoAvailable();
+        Stubs.Loop.Run(1f);
+        scene.ads.showRewardedVideo();
+        Stubs.Loop.Run(1f);
+        Assert.True(scene.ads.showingAd);
+        Stubs.Loop.Run(4f);
+        Assert.False(scene.ads.showingAd);
+    }
+
+    [Fact]
     public void WithNoAdLoadedAfterFiveGamesThePlayerWaitsForOne()
     {
         Seed("levelsSinceLastAd", 5);
@@ -93,6 +114,8 @@ public class ServiceTests : GameTest
         Assert.Contains("[ad] banner BANNER at TOP", shown);
         ads.showInterstitial();
         ads.showInterstitial();
+        Stubs.Loop.Run(0.1f);
+        Assert.False(ads.interstitialReady);
         ads.updatePurchased(true);
         Stubs.Loop.Run(4f);
         Assert.False(ads.interstitialReady);
@@ -102,6 +125,18 @@ public class ServiceTests : GameTest
         Assert.Equal("SFER", log);
         Stubs.Loop.Run(60f);
         Assert.True(ads.interstitialReady);
+    }
+
+    [Fact]
+    public void IronSourceVideoHeldBackAtInitLoadsOnCacheVideo()
+    {
+        LaunchAfterTutorial();
+        scene.ironSource.init("key", false, true);
+        Stubs.Loop.Run(1f);
+        Assert.False(scene.ironSource.rewardedReady);
+        scene.ironSource.cacheVideo();
+        Stubs.Loop.Run(1f);
+        Assert.True(scene.ironSource.rewardedReady);
     }
 
     // J14
@@ -116,6 +151,8 @@ public class ServiceTests : GameTest
         Assert.Equal(83460L, Stubs.Leaderboards.Best(NoodleGPGSHandler.TWO_SUIT_BEST_TIME));
         Assert.Equal(3L, Stubs.Leaderboards.Best(NoodleGPGSHandler.EXSINGLE_SUIT_TOTAL_WINS));
         Assert.Null(Stubs.Leaderboards.Best(NoodleGPGSHandler.TWO_SUIT_LEAST_MOVES));
+        string reports = Captured(true, () => { for (int i = 0; i < 2; i++) { Do("pause"); Do("resume"); Stubs.Loop.Run(1f); } });
+        Assert.Equal(2, reports.Split("score 83460 to").Length - 1);
         Do("tap classic games");
         Stubs.Loop.Run(2f);
         Do("tap two suit/open");
@@ -283,6 +320,10 @@ public class ServiceTests : GameTest
         LaunchAfterTutorial();
         Assert.Equal(rounded, NoodleRoundedCorners.instance.isRounded());
         if (rounded) Assert.Equal(0.94000006f, iPhoneXAdjust.botBarButtons);
+        // The default screen has the iPhone X ratio either way.
+        PlayMode("two suit", 2f);
+        Assert.Equal(rounded ? -0.2f : 0f, game.menuButton.transform.localPosition.y, 3);
+        Assert.Equal(rounded ? 0f : 0.25f, game.tx_time.transform.localPosition.y, 3);
     }
 
     [Fact]
