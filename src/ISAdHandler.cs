@@ -66,12 +66,15 @@ public class ISAdHandler : MonoBehaviour
         // arrive, so ad buttons start out hidden.
         updateObjectsWhenRewardedNotReady();
 
+        // Records that rewarded video was held back, so cacheVideo knows it still has to set
+        // it up.
+        videoNeedsInit = this.disableCache;
+
         if (!purchased)
         {
             IronSource.Agent.init(info, IronSourceAdUnits.INTERSTITIAL);
             IronSource.Agent.init(info, IronSourceAdUnits.BANNER);
             
-            videoNeedsInit = this.disableCache;
             if (!this.disableCache)
                 IronSource.Agent.init(info, IronSourceAdUnits.REWARDED_VIDEO);
             
@@ -81,10 +84,6 @@ public class ISAdHandler : MonoBehaviour
         }
         else
         {
-            // Records that rewarded video was held back, so cacheVideo knows it still has to set
-            // it up.
-            videoNeedsInit = this.disableCache;
-
             if (!this.disableCache)
                 IronSource.Agent.init(info, IronSourceAdUnits.REWARDED_VIDEO);
         }
