@@ -101,15 +101,15 @@ public class TweetAScreenshot : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
 
-        Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-        ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-        ss.Apply();
+        Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+        screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+        screenshot.Apply();
 
         string filePath = Path.Combine(Application.temporaryCachePath, "shared img.png");
-        File.WriteAllBytes(filePath, ss.EncodeToPNG());
+        File.WriteAllBytes(filePath, screenshot.EncodeToPNG());
 
         // To avoid memory leaks
-        Destroy(ss);
+        Destroy(screenshot);
 
         new NativeShare().AddFile(filePath)
             .SetSubject("Flipflop Solitaire")
