@@ -7,8 +7,6 @@ using TMPro;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class AchievementsListManager : MonoBehaviour {
-	
-	private static Action tm;
 
 	public UpDownManager manager;
 	public MainMenuManager mainMenu;

@@ -71,12 +71,12 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
             ObscuredPrefs.Save ();
 
             // report all scores now, possibly outdated, but will be written anyway
-            for (int sC=0; sC<6; sC++) {
-                // Mode loop: sC 0 maps to board prefix "1ex" with save code -1, and sC 1 to 5 map
+            for (int mode=0; mode<6; mode++) {
+                // Mode loop: mode 0 maps to board prefix "1ex" with save code -1, and modes 1 to 5 map
                 // to "1" to "5" with the same save code.
-                string modeName = sC+String.Empty;
-                int saveCode = sC;
-                if (sC == 0) {
+                string modeName = mode+String.Empty;
+                int saveCode = mode;
+                if (mode == 0) {
                     modeName = "1ex";
                     saveCode = -1;
                 }
@@ -104,7 +104,7 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
 
     public void reportBestScore (string modeName, int saveCode) {
         if (loggedIn || NoodleGPGSHandler.isLoggedIn ()) {
-            int bestScore = (int) ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
+            int bestScore = ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
             // Zero means no score yet. Each report skips the default value, so empty stats are
             // never sent.
             if (bestScore != 0) {
@@ -116,7 +116,7 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
     public void reportLeastMoves (string modeName, int saveCode) {
         if (loggedIn || NoodleGPGSHandler.isLoggedIn ()) {
             // 99999999 is the "never set" default for least moves and is not reported.
-            int leastMoves = (int) ObscuredPrefs.GetInt ("bestMoves_"+saveCode, 99999999);
+            int leastMoves = ObscuredPrefs.GetInt ("bestMoves_"+saveCode, 99999999);
             if (leastMoves != 99999999) {
                 NoodleGPGSHandler.ReportScore (leastMoves, modeName+"S_LeastMoves");
             }
@@ -126,7 +126,7 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
     public void reportLeastUndos (string modeName, int saveCode) {
         if (loggedIn || NoodleGPGSHandler.isLoggedIn ()) {
             // The default is negative, so it is skipped by the > 0 check.
-            int leastUndos = (int) ObscuredPrefs.GetInt ("bestUndos_"+saveCode, -99999999);
+            int leastUndos = ObscuredPrefs.GetInt ("bestUndos_"+saveCode, -99999999);
             if (leastUndos > 0) { // only report positive values otherwise you lock yourself out of having the highscore
                 NoodleGPGSHandler.ReportScore (leastUndos, modeName+"S_UndolessWins");
             }
@@ -135,7 +135,7 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
 
     public void reportTotalPlays (string modeName, int saveCode) {
         if (loggedIn || NoodleGPGSHandler.isLoggedIn ()) {
-            int totalPlays = (int) ObscuredPrefs.GetInt ("totalPlays_"+saveCode, 0);
+            int totalPlays = ObscuredPrefs.GetInt ("totalPlays_"+saveCode, 0);
             if (totalPlays != 0) {
                 NoodleGPGSHandler.ReportScore (totalPlays, modeName+"S_TotalPlays");
             }
@@ -144,7 +144,7 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
 
     public void reportTotalWins (string modeName, int saveCode) {
         if (loggedIn || NoodleGPGSHandler.isLoggedIn ()) {
-            int totalWins = (int) ObscuredPrefs.GetInt ("totalWins_"+saveCode, 0);
+            int totalWins = ObscuredPrefs.GetInt ("totalWins_"+saveCode, 0);
             if (totalWins != 0) {
                 NoodleGPGSHandler.ReportScore (totalWins, modeName+"S_TotalWins");
             }
@@ -155,11 +155,11 @@ public class GamecenterHandler : PridaLia.Singleton<GamecenterHandler> {
         if (loggedIn || NoodleGPGSHandler.isLoggedIn ()) {
             // Times are sent in milliseconds after rounding to hundredths, e.g. 83.456 s gives
             // 83.46 and is sent as 83460.
-            float bestTime = (float) ObscuredPrefs.GetFloat ("bestTime_"+saveCode, 99999999f);
+            float bestTime = ObscuredPrefs.GetFloat ("bestTime_"+saveCode, 99999999f);
             decimal num = Math.Round ((decimal) bestTime, 2); // round to curseconds 0.01f
-            double timeMS = (double) num;
+            double roundedSeconds = (double) num;
             if (bestTime < 99999999f) {
-                NoodleGPGSHandler.ReportScore ((long) (timeMS * 1000), modeName+"S_BestTime");
+                NoodleGPGSHandler.ReportScore ((long) (roundedSeconds * 1000), modeName+"S_BestTime");
             }
         }
     }

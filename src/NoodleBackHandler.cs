@@ -38,8 +38,7 @@ public class NoodleBackHandler : MonoBehaviour
 	public BackDelegate PeekBackStack ()
 	{
 		if (backStack.Count > 0) {
-			BackDelegate temp = backStack.Peek ();
-			return temp;
+			return backStack.Peek ();
 		}
 		else {
 			return null;
@@ -51,12 +50,12 @@ public class NoodleBackHandler : MonoBehaviour
 	{
 		Debug.Log ("BackPressed: " + backStack.Count);
 		if (backStack.Count > 0) {
-			BackDelegate temp = backStack.Peek ();
+			BackDelegate callback = backStack.Peek ();
 			//execute callback
-			if (temp != null) {
+			if (callback != null) {
 				// The callback stays on the stack; the screen it belongs to must call PopStack
 				// itself when it closes.
-				temp ();
+				callback ();
 			}
 		}
 	}

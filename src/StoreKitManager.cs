@@ -43,7 +43,6 @@ public class StoreKitManager : Singleton<StoreKitManager>, IStoreListener
     private static IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
 
     public Action onInit;
-    static Action vt;
 
     protected override void Awake()
     {
@@ -275,9 +274,7 @@ public class StoreKitManager : Singleton<StoreKitManager>, IStoreListener
 
     public string getProductPrice(string product)
     {
-        string productPrice = m_StoreController.products.WithID(product).metadata.localizedPrice.ToString();
-
-        return productPrice;
+        return m_StoreController.products.WithID(product).metadata.localizedPrice.ToString();
     }
 
     void setText()

@@ -7,10 +7,8 @@ public class closeMessage : MonoBehaviour
 
     void Start()
     {
-        int latestVersion = 1;
-
         string[] updateNotesAndVersion = updateNotes_txt.text.Split('~');
-        latestVersion = int.Parse(updateNotesAndVersion[0]); //first part of text file must be current version
+        int latestVersion = int.Parse(updateNotesAndVersion[0]); //first part of text file must be current version
         updateNotesText.text = updateNotesAndVersion[1]; //second part of text file can be the notes
 
         int latestVersionOnPhone = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("update_latest", 0);

@@ -71,7 +71,7 @@ public class iCloudHandler : MonoBehaviour {
 
     void loadAchievements (MemoryStream value) {
         if (achievementsManager.achievements != null) {
-            AchievementData temp = PlayerPrefsSerializer.LoadFromMemoryStream<AchievementData> (value) as AchievementData;
+            AchievementData temp = PlayerPrefsSerializer.LoadFromMemoryStream<AchievementData> (value);
             // Covers only the shorter of the two arrays. Merging with OR means an achievement is
             // never un-earned by cloud data.
             for (int i = 0; i < Mathf.Min (temp.storedAchievements.Length, achievementsManager.achievements.Length); i++) {
@@ -93,34 +93,34 @@ public class iCloudHandler : MonoBehaviour {
     /// </summary>
     void loadMode (string saveCode, MemoryStream value) {
         if (saveCode == "1ex") saveCode = "-1";
-        ModeData temp = PlayerPrefsSerializer.LoadFromMemoryStream<ModeData> (value) as ModeData;
+        ModeData temp = PlayerPrefsSerializer.LoadFromMemoryStream<ModeData> (value);
 
-        int bestScore = (int) ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
+        int bestScore = ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
         if (temp.bestScore > bestScore) {
-            ObscuredPrefs.SetInt ("bestScore_"+saveCode, (int) temp.bestScore);
+            ObscuredPrefs.SetInt ("bestScore_"+saveCode, temp.bestScore);
         }
 
-        int leastMoves = (int) ObscuredPrefs.GetInt ("bestMoves_"+saveCode, 99999999);
+        int leastMoves = ObscuredPrefs.GetInt ("bestMoves_"+saveCode, 99999999);
         if (temp.leastMoves < leastMoves) {
-            ObscuredPrefs.SetInt ("bestMoves_"+saveCode, (int) temp.leastMoves);
+            ObscuredPrefs.SetInt ("bestMoves_"+saveCode, temp.leastMoves);
         }
 
-        int leastUndos = (int) ObscuredPrefs.GetInt ("bestUndos_"+saveCode, -99999999);
+        int leastUndos = ObscuredPrefs.GetInt ("bestUndos_"+saveCode, -99999999);
         if (temp.leastUndos > leastUndos) {
-            ObscuredPrefs.SetInt ("bestUndos_"+saveCode, (int) temp.leastUndos);
+            ObscuredPrefs.SetInt ("bestUndos_"+saveCode, temp.leastUndos);
         }
 
-        int totalPlays = (int) ObscuredPrefs.GetInt ("totalPlays_"+saveCode, 0);
+        int totalPlays = ObscuredPrefs.GetInt ("totalPlays_"+saveCode, 0);
         if (temp.totalPlays > totalPlays) {
-            ObscuredPrefs.SetInt ("totalPlays_"+saveCode, (int) temp.totalPlays);
+            ObscuredPrefs.SetInt ("totalPlays_"+saveCode, temp.totalPlays);
         }
 
-        int totalWins = (int) ObscuredPrefs.GetInt ("totalWins_"+saveCode, 0);
+        int totalWins = ObscuredPrefs.GetInt ("totalWins_"+saveCode, 0);
         if (temp.totalWins > totalWins) {
-            ObscuredPrefs.SetInt ("totalWins_"+saveCode, (int) temp.totalWins);
+            ObscuredPrefs.SetInt ("totalWins_"+saveCode, temp.totalWins);
         }
 
-        float bestTime = (float) ObscuredPrefs.GetFloat ("bestTime_"+saveCode, 99999999f);
+        float bestTime = ObscuredPrefs.GetFloat ("bestTime_"+saveCode, 99999999f);
         if (temp.bestTime < bestTime) {
             ObscuredPrefs.SetFloat ("bestTime_"+saveCode, temp.bestTime);
         }
@@ -135,13 +135,13 @@ public class iCloudHandler : MonoBehaviour {
         if (saveCode == "1ex") saveCode = "-1";
 
         ModeData temp = new ModeData ();
-        temp.bestScore = (int) ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
-        temp.leastMoves = (int) ObscuredPrefs.GetInt ("bestMoves_"+saveCode, 99999999);
-        temp.leastUndos = (int) ObscuredPrefs.GetInt ("bestUndos_"+saveCode, -99999999);
+        temp.bestScore = ObscuredPrefs.GetInt ("bestScore_"+saveCode, 0);
+        temp.leastMoves = ObscuredPrefs.GetInt ("bestMoves_"+saveCode, 99999999);
+        temp.leastUndos = ObscuredPrefs.GetInt ("bestUndos_"+saveCode, -99999999);
 
-        temp.totalPlays = (int) ObscuredPrefs.GetInt ("totalPlays_"+saveCode, 0);
-        temp.totalWins = (int) ObscuredPrefs.GetInt ("totalWins_"+saveCode, 0);
-        temp.bestTime = (float) ObscuredPrefs.GetFloat ("bestTime_"+saveCode, 99999999f);
+        temp.totalPlays = ObscuredPrefs.GetInt ("totalPlays_"+saveCode, 0);
+        temp.totalWins = ObscuredPrefs.GetInt ("totalWins_"+saveCode, 0);
+        temp.bestTime = ObscuredPrefs.GetFloat ("bestTime_"+saveCode, 99999999f);
 
         iCloudManager.Instance.setData (cloudKey, PlayerPrefsSerializer.EncodeToBytes (temp));
         Debug.Log ("saved iCloud Mode " + cloudKey);
@@ -244,7 +244,7 @@ public class iCloudHandler : MonoBehaviour {
         NumberedDeckDetails deckDetails = NumberedDecksManager.suits.Find ((SuitInfo suit) => suit.suitId == suitId).numberedDeckDetails;
 
         bool changed = false;
-        for (int i = 0; i < 1021; i++) {
+        for (int i = 0; i < NumberedDecksManager.MaxGames; i++) {
             bool solvedInCloud = i < data.bytesValue.Length && System.Convert.ToBoolean (data.bytesValue[i]);
             // changed is also set when only the local copy is solved, so the deck is saved then
             // too.
