@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[RequireComponent(typeof(TMPro.TextMeshPro))]
 public class TimedTextBoxInfoShower : MonoBehaviour
 {
     public struct ShowObject
@@ -11,9 +12,8 @@ public class TimedTextBoxInfoShower : MonoBehaviour
         public GameObject alsoObject;
     }
 
-    private RequireComponent TextMeshPro;
     private TMPro.TextMeshPro txt;
-    private string tempText;
+    private string textBeforeLast;
     private List<ShowObject> infoToShow;
     public float delayPerShow = 1;
     public float delayToStart;
@@ -43,10 +43,9 @@ public class TimedTextBoxInfoShower : MonoBehaviour
         postTextIndex = 0;
     }
 
-    public void r()
+    public void addReturn()
     {
-        ShowObject newO;
-        newO = new ShowObject();
+        ShowObject newO = new ShowObject();
         newO.text = string.Empty;
         newO.replaceLast = false;
         newO.justReturn = true;
@@ -55,8 +54,7 @@ public class TimedTextBoxInfoShower : MonoBehaviour
 
     public void addText(string text, bool replaceLast = false, GameObject alsoObject = null)
     {
-        ShowObject newO;
-        newO = new ShowObject();
+        ShowObject newO = new ShowObject();
         newO.text = text;
         newO.replaceLast = replaceLast;
         newO.justReturn = false;
@@ -68,7 +66,7 @@ public class TimedTextBoxInfoShower : MonoBehaviour
     {
         showing = true;
         sinceLastShow = 0;
-        tempText = string.Empty;
+        textBeforeLast = string.Empty;
         curDelay = delayPerShow;
         lastSkip = -1;
     }
@@ -101,10 +99,10 @@ public class TimedTextBoxInfoShower : MonoBehaviour
                         {
                             if (toShow.replaceLast)
                             {
-                                txt.text = tempText;
+                                txt.text = textBeforeLast;
                             }
                             
-                            tempText = txt.text;
+                            textBeforeLast = txt.text;
                             txt.text += toShow.text;
                             sinceLastShow = 0;
 

@@ -538,17 +538,17 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         else if (modeName == "5")
             start5Suit(delay, redeal);
         else if (modeName == "1Seeded")
-            start1SuitSeeded((int)gameSeed, delay, redeal);
+            start1SuitSeeded(gameSeed, delay, redeal);
         else if (modeName == "1exSeeded")
-            start1SuitExtendedSeeded((int)gameSeed, delay, redeal);
+            start1SuitExtendedSeeded(gameSeed, delay, redeal);
         else if (modeName == "2Seeded")
-            start2SuitSeeded((int)gameSeed, delay, redeal);
+            start2SuitSeeded(gameSeed, delay, redeal);
         else if (modeName == "3Seeded")
-            start3SuitSeeded((int)gameSeed, delay, redeal);
+            start3SuitSeeded(gameSeed, delay, redeal);
         else if (modeName == "4Seeded")
-            start4SuitSeeded((int)gameSeed, delay, redeal);
+            start4SuitSeeded(gameSeed, delay, redeal);
         else if (modeName == "5Seeded")
-            start5SuitSeeded((int)gameSeed, delay, redeal);
+            start5SuitSeeded(gameSeed, delay, redeal);
     }
 
     void restartDeal()
@@ -1060,8 +1060,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
         for (int i = 0; i < 2; i++)
         {
-			HandManager hand;
-			hand = handPrefab.Spawn (transform, new Vector3 (i * pileSpacing, boosterVertPos + iPhoneXAdjust.boosterSpacing, 0));
+			HandManager hand = handPrefab.Spawn (transform, new Vector3 (i * pileSpacing, boosterVertPos + iPhoneXAdjust.boosterSpacing, 0));
             hand.name = "booster " + (i + 1);
             hand.cardSpacing = -1.00f;
 			hand.hideBase (0);
@@ -1289,17 +1288,15 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         dealCompelte = true;
     }
 
-    void dealNewCardToPile(HandManager pile, bool faceUp = false, bool enableDropShadow = true, int index = -1)
+    void dealNewCardToPile(HandManager pile, bool faceUp = false, bool enableDropShadow = true, int cardID = -1)
     {
         CardValues c = cardDeck.pop();
-        dealNewCardToPile(c, pile, faceUp, enableDropShadow, index);
+        dealNewCardToPile(c, pile, faceUp, enableDropShadow, cardID);
     }
 
-    void dealNewCardToPile(CardValues c, HandManager pile, bool faceUp = false, bool enableDropShadow = true, int index = -1)
+    void dealNewCardToPile(CardValues c, HandManager pile, bool faceUp = false, bool enableDropShadow = true, int cardID = -1)
     {
-        CardInfo infoObject;
-
-        infoObject = cardPrefab.Spawn(transform);
+        CardInfo infoObject = cardPrefab.Spawn(transform);
 
         // Single-suit modes repaint every dealt card in the suit chosen in options.
         if (modeName == "1" || modeName == "1ex" || modeName == "1Seeded" || modeName == "1exSeeded")
@@ -1314,10 +1311,10 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
         // -1 assigns the next sequential ID. Restores pass the saved ID. The counter still
         // advances either way.
-        if (index == -1)
+        if (cardID == -1)
             infoObject.cardID = cardIDIndex;
         else
-            infoObject.cardID = index;
+            infoObject.cardID = cardID;
 
         allCards.Add(infoObject);
         cardIDIndex++;
@@ -1374,7 +1371,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
         gameCompleteText.init();
 
-        int c = 0;
+        int topValueSum = 0;
 
         int nFoundations = 4;
 
@@ -1383,7 +1380,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
         for (int i = 0; i < nFoundations; i++)
         {
-            c += foundations[i].getTopCardValue();
+            topValueSum += foundations[i].getTopCardValue();
         }
 
         // Each foundation's top card value equals its card count when complete. The sum reaches 4
@@ -1394,7 +1391,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         if (foundations[4].gameObject.activeSelf)
             homeCount = 65;
 
-        if (c == homeCount)
+        if (topValueSum == homeCount)
         {
 			if (!gameComplete) 
 			{
@@ -1403,7 +1400,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         }
         else if (numMoves > 0)
         {
-            bool fail = true;
+            bool noEmptyTutShown = true;
 
             // Reaching an empty column shows that tutorial instead of the move-count tutorials on
             // the same check.
@@ -1415,19 +1412,19 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
                     {
                         doneTut_Empty = true;
                         tutorialManager.showTutorial(7, "doneTut_Empty");
-                        fail = false;
+                        noEmptyTutShown = false;
                         break;
                     }
                 }
             }
 
-            if (fail && !doneTut_TapOrDrag && numMoves >= 60 && !lastMoveReinforce)
+            if (noEmptyTutShown && !doneTut_TapOrDrag && numMoves >= 60 && !lastMoveReinforce)
             {
                 doneTut_TapOrDrag = true;
                 tutorialManager.showTutorial(11, "doneTut_TapOrDrag");
             }
 
-            if (fail && !doneTut_OneSuit && numMoves >= 45 && !lastMoveReinforce)
+            if (noEmptyTutShown && !doneTut_OneSuit && numMoves >= 45 && !lastMoveReinforce)
             {
                 doneTut_OneSuit = true;
                 tutorialManager.showTutorial(3, "doneTut_OneSuit");
@@ -1561,8 +1558,8 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         else
             gameCompleteText.addText("<u>You Won " + numSuits + "-Suit!\t\t\t</u>", false, null);
 
-        gameCompleteText.r();
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
+        gameCompleteText.addReturn();
 
         // 100000000 is the "no best time yet" sentinel. timeToString shows it as N/A.
         float best = ObscuredPrefs.GetFloat("bestTime_" + saveCode, 100000000f);
@@ -1570,7 +1567,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         {
             ObscuredPrefs.SetFloat("bestTime_" + saveCode, time);
             gameCompleteText.addText("<#ffe800>New Best Time! \t\t" + timeToString(time) + "</color>", false, shareBestTime);
-            gameCompleteText.r();
+            gameCompleteText.addReturn();
 
             if (best == 100000000f)
             {
@@ -1586,10 +1583,10 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         else
         {
             gameCompleteText.addText("Time: \t\t\t\t" + timeToString(time), false, null);
-            gameCompleteText.r();
+            gameCompleteText.addReturn();
             gameCompleteText.addText("Best Time: \t\t\t" + timeToString(best), false, null);
         }
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
 
         // 99999999 is the "no fewest-moves record" sentinel.
         int bestMoves = ObscuredPrefs.GetInt("bestMoves_" + saveCode, 99999999);
@@ -1597,7 +1594,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         {
             ObscuredPrefs.SetInt("bestMoves_" + saveCode, numMoves);
             gameCompleteText.addText("<#ffe800>New Fewest Moves!\t" + numMoves + "</color>", false, shareFewestMoves);
-            gameCompleteText.r();
+            gameCompleteText.addReturn();
 
             if (bestMoves == 99999999)
             {
@@ -1613,10 +1610,10 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         else
         {
             gameCompleteText.addText("Moves: \t\t\t" + numMoves, false, null);
-            gameCompleteText.r();
+            gameCompleteText.addReturn();
             gameCompleteText.addText("Fewest Moves:\t\t" + bestMoves, false, null);
         }
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
 
         // The sign of bestUndos tells two records apart. A positive value counts wins with no
         // undos. A negative value is minus the fewest undos used in a win. -99999999 means there
@@ -1654,14 +1651,14 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         {
             gameCompleteText.addText("Undos: \t\t\t" + numUndos, false, null);
         }
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
 
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
         
         // The score starts at 7200 and loses 1 per whole second, 2 per move and 10 per undo. For
         // example, 300 s, 150 moves and 3 undos give 7200 - 300 - 300 - 30 = 6570. The result can
         // go negative.
-        int score = 7200 - (int)Mathf.FloorToInt(time) - numMoves * 2 - numUndos * 10;
+        int score = 7200 - Mathf.FloorToInt(time) - numMoves * 2 - numUndos * 10;
         int bestScore = ObscuredPrefs.GetInt("bestScore_" + saveCode, 0);
         if (score > bestScore)
         {
@@ -1671,17 +1668,17 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         else
         {
             gameCompleteText.addText("Score:\t\t\t\t" + score, false, null);
-            gameCompleteText.r();
+            gameCompleteText.addReturn();
             gameCompleteText.addText("Best Score:\t\t\t" + bestScore, false, null);
         }
 
-        gameCompleteText.r();
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
+        gameCompleteText.addReturn();
 
         int plays = ObscuredPrefs.GetInt("totalPlays_" + saveCode, 0);
 
         gameCompleteText.addText("Total Plays:\t\t\t" + plays, false, null);
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
         
         int wins = ObscuredPrefs.GetInt("totalWins_" + saveCode, 0);
         wins++;
@@ -1689,8 +1686,8 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
         gameCompleteText.addText("Total Wins:\t\t\t" + (wins - 1), false, null);
         gameCompleteText.addText("<#ffe800>Total Wins:\t\t\t" + (wins) + "</color>", true, null);
-        gameCompleteText.r();
-        gameCompleteText.r();
+        gameCompleteText.addReturn();
+        gameCompleteText.addReturn();
 
         // Win rates are truncated percentages. With plays = 1, the previous rate would divide by
         // zero, so the change is shown only when there was an earlier play. Plays are counted when
@@ -1699,9 +1696,9 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         int newRate = (int)(((float)wins) / ((float)plays) * 100);
 
         if (plays - 1 == 0)
-            gameCompleteText.addText("Win Rate:\t\t\t" + (int)(((float)wins) / ((float)plays) * 100) + "%", false, null);
+            gameCompleteText.addText("Win Rate:\t\t\t" + newRate + "%", false, null);
         else
-            gameCompleteText.addText("Win Rate:\t\t\t" + (int)(((float)wins) / ((float)plays) * 100) + "%" + (newRate != previousRate ? " <b><size=80%><#5ba87d>(+" + (newRate - previousRate) + "%)" : string.Empty), false, null);
+            gameCompleteText.addText("Win Rate:\t\t\t" + newRate + "%" + (newRate != previousRate ? " <b><size=80%><#5ba87d>(+" + (newRate - previousRate) + "%)" : string.Empty), false, null);
 
         ObscuredPrefs.Save();
 
@@ -1873,8 +1870,6 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
             pulsedReinforcements = false;
         else
             pulsedReinforcements = true;
-
-        tk2dSprite r = hintOverlay.GetComponent<tk2dSprite>();
 
         hintOverlaySprite.color = new Color(0, 0, 0, 0);
 
@@ -2143,15 +2138,15 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
                 return;
             }
             
-            int value = 0;
+            int bestFactor = 0;
             int prox = 6;
-            int cardCurrentTh = 0;
+            int currentColumn = 0;
 
             for (int i = 0; i < tableau.Count; i++)
             {
                 if (tableau[i] == card.parentHand)
                 {
-                    cardCurrentTh = i;
+                    currentColumn = i;
                 }
             }
 
@@ -2198,29 +2193,29 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
                         }
                     }
 
-                    int thisProx = Mathf.Abs(i - cardCurrentTh);
+                    int thisProx = Mathf.Abs(i - currentColumn);
 
                     if (thisProx < prox && newFactor != 1)
                     {
                         prox = thisProx;
-                        value = newFactor;
+                        bestFactor = newFactor;
                         bestHand = tableau[i];
                         lastTableauMovedTo = i;
                     }
                     else if (thisProx == prox)
                     {
-                        if (newFactor > value)
+                        if (newFactor > bestFactor)
                         {
                             prox = thisProx;
-                            value = newFactor;
+                            bestFactor = newFactor;
                             bestHand = tableau[i];
                             lastTableauMovedTo = i;
                         }
                     }
-                    else if (value == 0)
+                    else if (bestFactor == 0)
                     {
                         prox = thisProx;
-                        value = newFactor;
+                        bestFactor = newFactor;
                         bestHand = tableau[i];
                         lastTableauMovedTo = i;
                     }
@@ -2272,29 +2267,29 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
                         }
                     }
 
-                    int thisProx = Mathf.Abs(i - cardCurrentTh);
+                    int thisProx = Mathf.Abs(i - currentColumn);
 
                     if (thisProx < prox && newFactor != 1)
                     {
                         prox = thisProx;
-                        value = newFactor;
+                        bestFactor = newFactor;
                         bestHand = tableau[i];
                         lastTableauMovedTo = i;
                     }
                     else if (thisProx == prox)
                     {
-                        if (newFactor > value)
+                        if (newFactor > bestFactor)
                         {
                             prox = thisProx;
-                            value = newFactor;
+                            bestFactor = newFactor;
                             bestHand = tableau[i];
                             lastTableauMovedTo = i;
                         }
                     }
-                    else if (value == 0)
+                    else if (bestFactor == 0)
                     {
                         prox = thisProx;
-                        value = newFactor;
+                        bestFactor = newFactor;
                         bestHand = tableau[i];
                         lastTableauMovedTo = i;
                     }
@@ -2418,24 +2413,24 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
     public bool isLegalMove(CardInfo card, HandManager pile, bool isFoundationMove, bool closestDropTarget = false, bool ignoreMaxCards = false)
     {
-        int cards = 1;
+        int numCards = 1;
 
         CardInfo attached = card.attachedCard;
 
         while (attached != null)
         {
-            cards++;
+            numCards++;
             attached = attached.attachedCard;
         }
 
         // Columns hold at most 20 cards, counting the dragged card and everything attached below
         // it. For a drop target, the move is rechecked with the limit ignored. The limit indicator
         // and blocked sound play only when the limit is the sole reason for refusing.
-        if (!ignoreMaxCards && cards + pile.cards.Count > 20)
+        if (!ignoreMaxCards && numCards + pile.cards.Count > 20)
         {
             if (closestDropTarget && isLegalMove(card, pile, isFoundationMove, closestDropTarget, true))
             {
-                pile.pulseMaxIndicator(pile.cards.Count + cards);
+                pile.pulseMaxIndicator(pile.cards.Count + numCards);
                 AUDIO.AudioManager.PlayBlocked();
 
                 if (!doneTut_20)
@@ -2452,7 +2447,7 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
         {
             // Foundations take single cards only, in ascending order of the same suit, starting
             // with value 1.
-            if (cards > 1)
+            if (numCards > 1)
                 return false;
 
             if (pile.cards.Count == 0 && card.value == 1)
@@ -2664,28 +2659,28 @@ public class UpDownManager : ElevenEleven.Singleton<UpDownManager>
 
     string getCardSaveString(CardInfo card)
     {
-        string cardInfo = string.Empty;
+        string cardString = string.Empty;
 
-        cardInfo += card.cardID + ":";
-        cardInfo += card.suit + ":";
-        cardInfo += card.value + ":";
+        cardString += card.cardID + ":";
+        cardString += card.suit + ":";
+        cardString += card.value + ":";
 
-        cardInfo += card.faceUp ? 1 : 0;
-        cardInfo += ":";
+        cardString += card.faceUp ? 1 : 0;
+        cardString += ":";
 
-        cardInfo += card.dropShadowActive? 1 : 0;
-        cardInfo += ":";
+        cardString += card.dropShadowActive? 1 : 0;
+        cardString += ":";
 
         for(int i = 0; i < allHands.Count; i++)
         {
             if(card.parentHand == allHands[i])
             {
-                cardInfo += i;
+                cardString += i;
                 break;
             }
         }
 
-        return cardInfo;
+        return cardString;
     }
 
     string getSeededSaveLocation()
