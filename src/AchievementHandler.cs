@@ -242,23 +242,23 @@ public class AchievementHandler : MonoBehaviour {
 		
 		// Mathf.Min limits the last page. On page 12 it stops at 102, not 104.
 		for(int i=curPage*pageSize; i<Mathf.Min(curPage*pageSize+pageSize, achievements.Length); i++) {
-			string numB = string.Empty;
+			string numPadding = string.Empty;
 			
 			// Adds one leading space to single-digit numbers so they line up with two-digit ones.
 			// Three-digit numbers get no padding.
 			if (i+1 < 10) {
-				numB = " ";
+				numPadding = " ";
 			}
 			
 			// Completion is read from prefs, not from the in-memory flag, so achievements from
 			// earlier sessions still show as done.
 			bool achieved = Convert.ToBoolean(ObscuredPrefs.GetInt("achievement_"+achievements[i].ID, 0));
 			if (achieved) {
-				achievementText.text += "<size=95%><#aaaaaa66>"+numB+"<sup>"+(i+1)+"</sup></color> <#fea40066><s>"+achievements[i].name+"</s> `</color></size>" + "\n";
+				achievementText.text += "<size=95%><#aaaaaa66>"+numPadding+"<sup>"+(i+1)+"</sup></color> <#fea40066><s>"+achievements[i].name+"</s> `</color></size>" + "\n";
 				descriptionText.text += "<size=65%><#aaaaaa66>"+achievements[i].desc+"</color></size>"+"\n";
 
 			} else {
-				achievementText.text += "<size=95%><#aaaaaa>"+numB+"<sup>"+(i+1)+"</sup></color> "+achievements[i].name+"</size>"+"\n";
+				achievementText.text += "<size=95%><#aaaaaa>"+numPadding+"<sup>"+(i+1)+"</sup></color> "+achievements[i].name+"</size>"+"\n";
 				descriptionText.text += "<size=65%>"+achievements[i].desc+"</size>"+"\n";
 			}
 		}

@@ -238,13 +238,13 @@ public class HeyzapAdManager : MonoBehaviour {
 	{
 		if (!showAds) { return; }
 
-		bool interstitialShown = false;
-		if ( !interstitialShown )
+		bool rewardedShown = false;
+		if ( !rewardedShown )
 		{
 			if ( HZIncentivizedAd.IsAvailable() )
 			{
 				HZIncentivizedAd.Show();
-				interstitialShown = true;
+				rewardedShown = true;
 			}
 		}
 	}

@@ -42,7 +42,7 @@ public class ISAdHandler : MonoBehaviour
 
     private IronSourceBannerPosition bannerPosition = IronSourceBannerPosition.BOTTOM;
     private IronSourceBannerSize bannerSize = IronSourceBannerSize.BANNER;
-    private float lastBannerDisplayTime = 0.0f;
+    private float lastBannerHideTime = 0.0f;
 
 	/// <summary>
 	/// Resets all ad state. Interstitials and banners are set up only when purchased is false.
@@ -113,9 +113,9 @@ public class ISAdHandler : MonoBehaviour
 
     }
 
-    public void updatePurchased(bool p)
+    public void updatePurchased(bool isPurchased)
     {
-        purchased = p;
+        purchased = isPurchased;
     }
 
     /// <summary>
@@ -126,9 +126,9 @@ public class ISAdHandler : MonoBehaviour
     {
         if (inited && initedBanners)
         {
-            // lastBannerDisplayTime stays 0 until the first hide, so the Approximately check
+            // lastBannerHideTime stays 0 until the first hide, so the Approximately check
             // forces a load on the first show even when Time.time is still under 30.
-            if (Time.time - lastBannerDisplayTime > 30 || Mathf.Approximately(lastBannerDisplayTime, 0.0f))
+            if (Time.time - lastBannerHideTime > 30 || Mathf.Approximately(lastBannerHideTime, 0.0f))
             {
                 IronSource.Agent.destroyBanner();
                 loadNewBanner();
@@ -146,7 +146,7 @@ public class ISAdHandler : MonoBehaviour
         if (inited && initedBanners)
         {
             // The reload timer runs from when the banner was hidden, not from when it was shown.
-            lastBannerDisplayTime = Time.time;
+            lastBannerHideTime = Time.time;
             IronSource.Agent.hideBanner();
             
             if (onBannerEnd != null)

@@ -452,11 +452,11 @@ public class MainMenuManager : Singleton<MainMenuManager>
     /// </summary>
     public void expandCard(MenuCardObject cardToExpand)
 	{
-        bool changeAdvertisementLocation = false;
+        bool pastChosenCard = false;
         int sectionIndex = 0;
 		foreach(MenuCardObject card in menucards)
 		{
-			if(changeAdvertisementLocation)
+			if(pastChosenCard)
 			{
 				LeanTween.moveLocalY(card.gameObject, card.normalY+iPhoneXAdjust.menuCardLayoutAdjust, 0.3f).setEase(LeanTweenType.easeOutExpo);
 				card.expanded = false;
@@ -471,7 +471,7 @@ public class MainMenuManager : Singleton<MainMenuManager>
 			if(card == cardToExpand)
 			{
 				// Once this flag is set, every later card in the array collapses.
-				changeAdvertisementLocation = true;
+				pastChosenCard = true;
                 card.setButtonsActive(true);
 
                 ObscuredPrefs.SetInt("lastOpenedSection", sectionIndex);

@@ -74,7 +74,7 @@ public class NoodleGPGSHandler : MonoBehaviour {
 	public bool isSigningIn;
 
 	//cache checks to see if login data changes
-	private static bool authenticationChange = false;
+	private static bool lastAuthenticated = false;
 
 	/// <summary>
 	/// Start must run before any static call that signs in, because OpenGooglePlaySignIn writes to
@@ -154,7 +154,7 @@ public class NoodleGPGSHandler : MonoBehaviour {
 
 		// Read right after Authenticate starts, so this holds the state from before the callback;
 		// Update then notices the change once it lands.
-		authenticationChange = Social.localUser.authenticated;
+		lastAuthenticated = Social.localUser.authenticated;
 
 	}
 
@@ -252,11 +252,11 @@ public class NoodleGPGSHandler : MonoBehaviour {
 	{
 		// Watches each frame for the signed-in state changing; a move from signed in to signed out
 		// that didn't go through this class turns off auto sign-in.
-		if (Social.localUser.authenticated && Social.localUser.authenticated != authenticationChange) {
-			authenticationChange = true;
-		} else if (Social.localUser.authenticated != authenticationChange) {
+		if (Social.localUser.authenticated && Social.localUser.authenticated != lastAuthenticated) {
+			lastAuthenticated = true;
+		} else if (Social.localUser.authenticated != lastAuthenticated) {
 			//reset toggle
-			authenticationChange = false;
+			lastAuthenticated = false;
 
 			//prevent autosign because app could have been uninstalled
 			if (ShouldAutoLogin ()) {

@@ -38,7 +38,7 @@ public class NoodleNewsHandler : MonoBehaviour
 
         Noodle.Gdpr.UI.GdprConsentPopupWindow.ShowIfRequired((bool trackingAllowed) =>
             {
-            HandleGPGRDialog(trackingAllowed);
+            HandleGDPRDialog(trackingAllowed);
             foreach (TWButton b in tutorialButtons)
                 {
                 b.disabled = false;
@@ -56,7 +56,7 @@ public class NoodleNewsHandler : MonoBehaviour
     /// Called from both the launch prompt and the privacy button, so sessions may be started more
     /// than once. Analytics starts only with consent; ads and news receive the consent state.
     /// </summary>
-    private void HandleGPGRDialog(bool trackingAllowed)
+    private void HandleGDPRDialog(bool trackingAllowed)
         {
         if (trackingAllowed)
             {
@@ -117,7 +117,7 @@ public class NoodleNewsHandler : MonoBehaviour
         showingGDPR = true;
         Noodle.Gdpr.UI.GdprConsentPopupWindow.Show((bool trackingAllowed) =>
             {
-            HandleGPGRDialog(trackingAllowed);
+            HandleGDPRDialog(trackingAllowed);
             showingGDPR = false;
             });
         }

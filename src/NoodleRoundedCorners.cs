@@ -7,7 +7,7 @@ public class NoodleRoundedCorners : MonoBehaviour
     public static NoodleRoundedCorners instance;
 
     private bool wasSet = false;
-    private bool value = false;
+    private bool rounded = false;
 
     void Awake()
         {
@@ -29,11 +29,11 @@ public class NoodleRoundedCorners : MonoBehaviour
                 {
                 if (model.ToLower() == SystemInfo.deviceModel.ToLower())
                     {
-                    value = true;
+                    rounded = true;
                     }
                 }
             }
         wasSet = true;
-        return value;
+        return rounded;
         }
     }

@@ -149,10 +149,10 @@ public class NumberedDeckDetails
 
     public void Play(int deckNumber)
     {
-        var pair = NumberedDecksManager.suits[suitIndex];
-        if (pair != null && pair.beginGameAction != null)
+        var suitInfo = NumberedDecksManager.suits[suitIndex];
+        if (suitInfo != null && suitInfo.beginGameAction != null)
         {
-            pair.beginGameAction(NumberedDeckToSeed(deckNumber));
+            suitInfo.beginGameAction(NumberedDeckToSeed(deckNumber));
         }
     }
 

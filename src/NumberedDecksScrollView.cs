@@ -92,8 +92,8 @@ public class NumberedDecksScrollView : PridaLia.Singleton<NumberedDecksScrollVie
         int extraRowIndex = ((int)(viewportRectTransform.rect.size.y / layoutGroupSize)) + 2;
 
         for (int i = 0; i <= extraRowIndex; i++) {
-            var entryTransform = Instantiate(numberedDeckRowPrefab, layoutGroup.transform);
-            numberedDeckRows.AddLast(entryTransform);
+            var deckRow = Instantiate(numberedDeckRowPrefab, layoutGroup.transform);
+            numberedDeckRows.AddLast(deckRow);
         }
 
         topRowIndex = 0;
@@ -108,7 +108,7 @@ public class NumberedDecksScrollView : PridaLia.Singleton<NumberedDecksScrollVie
         topRow = Mathf.Max(topRow, 0);
         deckRangeText.text = string.Format("Decks #{0} - {1}",
             5 * topRow + 1,
-            Mathf.Min(5 * (2 + topRow), 1021));
+            Mathf.Min(5 * (2 + topRow), NumberedDecksManager.MaxGames));
     }
 
     private void SetTournamentViews()
@@ -177,23 +177,23 @@ public class NumberedDecksScrollView : PridaLia.Singleton<NumberedDecksScrollVie
         // When the layout has moved below the viewport top, the last row moves to the front and
         // shows the previous data row. The layout then shifts up one row so nothing visibly jumps.
         while (yLayoutPosition < 0 && topRowIndex > 0) {
-            var entryTransform = numberedDeckRows.Last.Value;
-            entryTransform.transform.SetAsFirstSibling();
+            var deckRow = numberedDeckRows.Last.Value;
+            deckRow.transform.SetAsFirstSibling();
             numberedDeckRows.RemoveLast();
-            numberedDeckRows.AddFirst(entryTransform);
+            numberedDeckRows.AddFirst(deckRow);
             topRowIndex--;
-            entryTransform.Initialize(numberedDeckDetails.GetRow(topRowIndex));
+            deckRow.Initialize(numberedDeckDetails.GetRow(topRowIndex));
             layoutGroup.transform.localPosition += new Vector3(0, layoutGroupSize);
         }
         // This does the reverse, moving the first row to the end. It stops when the bottom pooled
         // row reaches unlockedGames / 5 (integer division).
         while (yLayoutPosition > layoutGroupSize && topRowIndex + numberedDeckRows.Count - 1 < NumberedDecksManager.Instance.unlockedGames / 5) {
-            var entryTransform = numberedDeckRows.First.Value;
-            entryTransform.transform.SetAsLastSibling();
+            var deckRow = numberedDeckRows.First.Value;
+            deckRow.transform.SetAsLastSibling();
             numberedDeckRows.RemoveFirst();
-            numberedDeckRows.AddLast(entryTransform);
+            numberedDeckRows.AddLast(deckRow);
             topRowIndex++;
-            entryTransform.Initialize(numberedDeckDetails.GetRow(topRowIndex + numberedDeckRows.Count - 1));
+            deckRow.Initialize(numberedDeckDetails.GetRow(topRowIndex + numberedDeckRows.Count - 1));
             layoutGroup.transform.localPosition -= new Vector3(0, layoutGroupSize);
         }
     }

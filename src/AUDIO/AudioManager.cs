@@ -25,12 +25,12 @@ namespace AUDIO
         {
             get
             {
-                int a = ObscuredPrefs.GetInt(ambientKey, 0);
+                int ambient = ObscuredPrefs.GetInt(ambientKey, 0);
 
-                if (a < 0 || a > maxAmbient)
-                    a = 0;
+                if (ambient < 0 || ambient > maxAmbient)
+                    ambient = 0;
 
-                return a;
+                return ambient;
             }
         }
 
