@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using AUDIO;
-using System;
 using TMPro;
 using CodeStage.AntiCheat.ObscuredTypes;
 
